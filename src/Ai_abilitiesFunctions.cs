@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using static Ai_board;
 
 /// <summary>
 /// Groups an ability's name, title and description. As a struct, each copy is independent.

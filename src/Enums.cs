@@ -397,7 +397,8 @@ public enum mapCreationHex
     blockade
 }
 /// <summary>
-/// Node types on the exploration map; empty is last.
+/// Node types on the exploration map. tutorial0, the last encounter of a new save, comes after
+/// empty so that no saved number moves.
 /// </summary>
 [Serializable]
 public enum mapEncounter
@@ -413,6 +414,7 @@ public enum mapEncounter
     trade,
     boss,
     empty,
+    tutorial0,
 }
 
 [Serializable]

@@ -382,7 +382,7 @@ public partial class LevelManager : MonoBehaviour
                             foreach (storyTreshold s in GM.key_Data.storyThresholds)
                             {
                                 if (s.c == criterium.firstBossDefeated) { s.reached = true; }
-                                if (s.c == criterium.startOfStory) { s.reached = false; }
+                                if (s.c == criterium.firstBossNotDefeated) { s.reached = false; }
                             }
                         }
                     }
@@ -733,7 +733,7 @@ public partial class LevelManager : MonoBehaviour
             menuBackdrop.GetComponent<DissolveThisObject>().SkipDissolve();
             if (which == 0)
             {
-                if (GM.key_Data.currentRun.biomeToRun == biome.none)
+                if (GM.key_Data.currentRun.biomeToRun == biome.fire)
                 {
                     menuBackdrop.GetComponent<SpriteRenderer>().sprite = backdropSprites[5];
                 }

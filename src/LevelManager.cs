@@ -9,7 +9,6 @@ using TMPro;
 using UnityEngine.UI;
 using Steamworks;
 using Newtonsoft.Json;
-using static HexLogics;
 
 public partial class LevelManager : MonoBehaviour
 {

@@ -4,8 +4,6 @@ using System.Collections.Generic;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
-using static VolumeManager;
-using static GeneralComponentsInternal;
 
 /// <summary>
 /// Buttons form rows of four: button b is row b / 4, column b % 4, and row r shows choices[r +
@@ -51,7 +49,7 @@ public class MapManager : MonoBehaviour
     int buffMod, under;
     string[] primalsToFightThisTooltip;
     int[] enemyTierNrs;
-    int healAmountInt;
+    public int healAmountInt;
 
     /// <summary>
     /// Rows must be handled in ascending order. Each row reads the previous row's encounters after

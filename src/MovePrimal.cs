@@ -277,7 +277,7 @@ public class MovePrimal : MonoBehaviour
                             {
                                 if (hex.GetComponent<hexScript>().hexId == movList[counter - 1].x + movList[counter - 1].y * mapRenderer.gridSize)
                                 {
-                                    hex.GetComponent<hexScript>().ChangeToIce();
+                                    hex.GetComponent<hexScript>().ChangeToIce(false);
                                     break;
                                 }
                             }
@@ -291,7 +291,7 @@ public class MovePrimal : MonoBehaviour
                                     hex.GetComponent<hexScript>().DestroyHex();
                                     // Destroying a hex can leave water tiles that are no longer
                                     // valid, so they are cleared right after each destruction.
-                                    mapRenderer.GetRidOfExcessWater();
+                                    mapRenderer.GetRidOfExcessWater(true);
                                     break;
                                 }
                             }
@@ -347,7 +347,7 @@ public class MovePrimal : MonoBehaviour
             shadow.GetComponent<SpriteRenderer>().sortingOrder = ((int)target.position.y + 180) * (-10) + 19;
         }
 
-        levelManager.Moved();
+        levelManager.Moved(false);
         // This unlocks player input only after the walk ends. Every move path (walk, fly,
         // teleport) has to reach this line, or the game stays locked.
         GM.cannotAlterACtion = false;
@@ -979,7 +979,7 @@ public class MovePrimal : MonoBehaviour
             shadow.GetComponent<SpriteRenderer>().sortingOrder = ((int)transform.position.y + 180) * (-10) + 19;
         }
 
-        levelManager.Moved();
+        levelManager.Moved(false);
         GM.cannotAlterACtion = false;
         StartPulse();
     }
@@ -1417,7 +1417,7 @@ public class MovePrimal : MonoBehaviour
     public void EnemyHit()
     {
         // This always deals abilityAttack1's damage and element, whichever attack was chosen.
-        levelManager.HitPrimal(currentTarget, abilityAttack1.e_damage, abilityAttack1.e_element, myHex);
+        levelManager.HitPrimal(currentTarget, abilityAttack1.e_damage, abilityAttack1.e_element, myHex, false);
     }
 
     public void EndOfAttack()
@@ -1959,7 +1959,7 @@ public class MovePrimal : MonoBehaviour
     public void TeleportToOver()
     {
         anim.Play(primalName + "_IdleF");
-        levelManager.Moved();
+        levelManager.Moved(false);
 
         GM.cannotAlterACtion = false;
 
@@ -2546,7 +2546,7 @@ public class MovePrimal : MonoBehaviour
         }
         else
         {
-            tokenHandler.UpdateTokenVisuals(false);
+            tokenHandler.UpdateTokenVisuals(false, null);
         }
 
     }
