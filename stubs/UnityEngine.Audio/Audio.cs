@@ -20,28 +20,40 @@ namespace UnityEngine
         public bool mute;
         bool playing;
         float startedAt;
+        float seek;
 
+        /// <summary>Plays from the start, or from the time set while stopped.</summary>
         public void Play()
         {
-            float offset = playing ? time : 0f;
             playing = true;
-            startedAt = Time.time - offset;
+            startedAt = Time.time - seek / Pitch();
+            seek = 0f;
         }
 
-        public void Stop() => playing = false;
+        public void Stop()
+        {
+            playing = false;
+            seek = 0f;
+        }
+
+        float Pitch() => pitch == 0f ? 1f : pitch;
 
         public float time
         {
             get
             {
-                if (!playing || clip == null) return 0f;
-                float t = (Time.time - startedAt) * pitch;
+                if (!playing || clip == null) return seek;
+                float t = (Time.time - startedAt) * Pitch();
                 return loop && clip.length > 0f ? t % clip.length : System.Math.Min(t, clip.length);
             }
-            set { startedAt = Time.time - value / (pitch == 0f ? 1f : pitch); }
+            set
+            {
+                if (playing) startedAt = Time.time - value / Pitch();
+                else seek = value;
+            }
         }
 
-        public bool isPlaying => playing && clip != null && (loop || (Time.time - startedAt) * pitch < clip.length);
+        public bool isPlaying => playing && clip != null && (loop || (Time.time - startedAt) * Pitch() < clip.length);
     }
 }
 

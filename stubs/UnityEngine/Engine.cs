@@ -28,6 +28,28 @@ namespace UnityEngine
         public static string activeScene = "";
         public static int frameCount;
 
+        /// <summary>
+        /// Host side: ends every object of the session, kept ones too, as quitting would, and
+        /// starts the clock again; a test begins from here.
+        /// </summary>
+        public static void Reset()
+        {
+            foreach (GameObject go in objects.ToArray())
+            {
+                if (!go.destroyed && go.transform.parent == null) DestroyNow(go);
+            }
+            objects.Clear();
+            behaviours.Clear();
+            coroutines.Clear();
+            destroyQueue.Clear();
+            pendingLifecycle.Clear();
+            suspended = 0;
+            pendingScene = null;
+            activeScene = "";
+            frameCount = 0;
+            Time.time = 0f;
+        }
+
         #region objects
         internal static void Register(GameObject go) => objects.Add(go);
 

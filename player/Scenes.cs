@@ -1,0 +1,158 @@
+// The console player's part of the engine: the scenes. Each scene is the GameObjects that carry
+// the project's components, with the tags the code finds them by; what a scene file would hold
+// in their fields is set here where the code needs a particular value, and filled by Wiring
+// for the rest. OptionsManager, AudioManager and DialogManager are in every scene, as in the
+// game: the first copies stay for the whole session and later copies remove themselves.
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.Localization;
+using UnityEngine.Localization.Settings;
+
+public static partial class Scenes
+{
+    /// <summary>The scenes the code loads, by name.</summary>
+    public static readonly Dictionary<string, Action> builders = new Dictionary<string, Action>
+    {
+        { "Menu", Menu },
+        { "Base", Base },
+        { "Flight", Flight },
+        { "FightScene", FightScene },
+        { "Arena", Arena },
+        { "WonRun", WonRun },
+        { "Ending", Ending },
+        { "TestScene", TestScene },
+    };
+
+    static readonly List<KeyValuePair<Component, Dictionary<string, int>>> toFill = new List<KeyValuePair<Component, Dictionary<string, int>>>();
+    static readonly Dictionary<Component, string[]> toSkip = new Dictionary<Component, string[]>();
+
+    /// <summary>Makes the engine build scenes from here and reads the locales; call once at start.</summary>
+    public static void Register()
+    {
+        Engine.sceneLoader = Load;
+        if (LocalizationSettings.AvailableLocales.Locales.Count == 0)
+        {
+            foreach (string code in Wiring.Read<string[]>("locales.json"))
+            {
+                LocalizationSettings.AvailableLocales.Locales.Add(new Locale(code));
+            }
+            LocalizationSettings.SelectedLocale = LocalizationSettings.AvailableLocales.Locales[0];
+        }
+    }
+
+    static void Load(string name)
+    {
+        if (!builders.TryGetValue(name, out Action build))
+        {
+            Debug.LogError("Scene '" + name + "' couldn't be loaded because it has not been added to the build settings.");
+            return;
+        }
+        build();
+        foreach (var entry in toFill)
+        {
+            Wiring.Fill(entry.Key, entry.Value, toSkip.TryGetValue(entry.Key, out string[] skip) ? skip : new string[0]);
+        }
+        toFill.Clear();
+        toSkip.Clear();
+    }
+
+    /// <summary>
+    /// A scene object carrying component T. setup sets the fields the code needs a value in; the
+    /// other fields are filled once the whole scene exists. sizes gives array lengths by field.
+    /// </summary>
+    static T Add<T>(string name, string tag = null, Transform parent = null, Action<T> setup = null,
+        Dictionary<string, int> sizes = null, params string[] skip) where T : Component
+    {
+        GameObject go = Wiring.Make(name, parent, tag);
+        T component = go.AddComponent<T>();
+        setup?.Invoke(component);
+        Register(component, sizes, skip);
+        return component;
+    }
+
+    /// <summary>Has Wiring fill the component's empty fields when the scene is complete.</summary>
+    static void Register(Component component, Dictionary<string, int> sizes = null, params string[] skip)
+    {
+        toFill.Add(new KeyValuePair<Component, Dictionary<string, int>>(component, sizes));
+        if (skip.Length > 0) toSkip[component] = skip;
+    }
+
+    /// <summary>The camera every scene has, tagged MainCamera.</summary>
+    static Camera MainCamera()
+    {
+        return Wiring.Make("Main Camera", null, "MainCamera").AddComponent<Camera>();
+    }
+
+    /// <summary>
+    /// The three managers every scene holds. Their order is the order they wake in: the audio and
+    /// dialog managers must be there when the options manager loads or resets the save.
+    /// </summary>
+    static void Managers()
+    {
+        Add<AudioManager>("AudioManager", setup: Audio);
+        Add<DialogManager>("DialogManager");
+        Add<OptionsManager>("OptionsManager", setup: o => o.gameObject.AddComponent<Canvas>(),
+            sizes: new Dictionary<string, int> { { "R_panels", 15 }, { "Button_Texts", 15 }, { "Layer_panels", 2 }, { "displayImages", 3 } },
+            skip: new[] { "equipment", "codex", "boonStart" });
+    }
+
+    /// <summary>The sounds the code plays by name, the music banks and the ending voices, from data/audio.json.</summary>
+    static void Audio(AudioManager audio)
+    {
+        AudioData data = Wiring.Read<AudioData>("audio.json");
+        var sounds = new List<Sound>();
+        foreach (string name in data.sounds)
+        {
+            sounds.Add(new Sound { name = name, clip = AudioClip.Create(name, data.soundLength) });
+        }
+        audio.sounds = sounds.ToArray();
+
+        var banks = new List<musicBank>();
+        foreach (MusicType type in Enum.GetValues(typeof(MusicType)))
+        {
+            var tracks = new Sound[data.tracksPerBank];
+            for (int i = 0; i < tracks.Length; i++)
+            {
+                tracks[i] = new Sound { name = type + "_" + i, clip = AudioClip.Create(type + "_" + i, data.trackLength) };
+            }
+            banks.Add(new musicBank(type, true, true, false, tracks, 0, 0f, false));
+        }
+        audio.musicBanks = banks.ToArray();
+
+        var voices = new List<heroEndingVoice>();
+        foreach (int lines in data.voiceLinesPerHero)
+        {
+            var lineSounds = new Sound[lines];
+            for (int i = 0; i < lines; i++)
+            {
+                lineSounds[i] = new Sound { name = "voice" + voices.Count + "_" + i, clip = AudioClip.Create("voice", data.voiceLength) };
+            }
+            voices.Add(new heroEndingVoice(lineSounds));
+        }
+        audio.heroEndingVoices = voices.ToArray();
+    }
+
+#pragma warning disable CS0649 // filled by the JSON reader
+    class AudioData
+    {
+        public string[] sounds;
+        public float soundLength;
+        public int tracksPerBank;
+        public float trackLength;
+        public int[] voiceLinesPerHero;
+        public float voiceLength;
+    }
+#pragma warning restore CS0649
+
+    static void Menu()
+    {
+        MainCamera();
+        Add<LoadManager>("LoadManager");
+        Managers();
+        Add<CreditsScroller>("Credits", "Credits", setup: c => c.scrollSpeeds = new float[] { 50f, 100f, 200f },
+            sizes: new Dictionary<string, int> { { "speedValveSprites", 3 } });
+        Add<HideObjects>("HideObjects", sizes: new Dictionary<string, int> { { "hideIfNotDeveloping", 1 }, { "hideIfPrologue", 1 },
+            { "hideIfNotPrologue", 1 }, { "hideIfDemo", 1 }, { "hideIfNotDemo", 1 } });
+    }
+}
