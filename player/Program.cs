@@ -4,9 +4,11 @@
 //   click Component.Method [args]   the button wired to that handler is clicked
 //   click Component@field=value.Method [args]   on the object whose field has that value
 //   hover ...                       the same, for a pointer entering or leaving an object
+//   button name                     the button on the object of that name is clicked (its onClick listeners)
 //   key name | press name | release name   a key or mouse button (esc space lmb rmb alt c i 1 2 3 q w e r)
 //   wait seconds                    time passes
-//   show [all]                      the scene and the active texts (all: every active object)
+//   show [all|name]                 the scene and its active texts (all: every active object;
+//                                   name: the objects of that name, shown or hidden)
 //   quit
 using System;
 using System.Collections.Generic;
@@ -103,12 +105,16 @@ public static class Program
             case "release":
                 InputAction.Release(Binding(words[1]));
                 break;
+            case "button":
+                Engine.SceneObjects().First(g => g.activeInHierarchy && g.name == words[1] && g.GetComponent<Button>() != null)
+                    .GetComponent<Button>().onClick.Invoke();
+                break;
             case "click":
             case "hover":
                 Call(words[1], words.Skip(2).ToArray());
                 break;
             case "show":
-                Show(words.Length > 1 && words[1] == "all");
+                Show(words.Length > 1 ? words[1] : null);
                 return true;
             default:
                 Console.WriteLine("! unknown command: " + words[0]);
@@ -159,16 +165,22 @@ public static class Program
         return Convert.ChangeType(text, type, CultureInfo.InvariantCulture);
     }
 
-    /// <summary>Prints the scene and what is on screen: the active texts, or every active object.</summary>
-    static void Show(bool all)
+    /// <summary>
+    /// Prints the scene and what is on screen: the active texts; with "all" every active object;
+    /// with a name, each object of that name, shown or hidden.
+    /// </summary>
+    static void Show(string what)
     {
         Console.WriteLine("scene " + Engine.activeScene);
         foreach (GameObject go in Engine.SceneObjects())
         {
-            if (!go.activeInHierarchy) continue;
             string text = go.GetComponent<TextMeshProUGUI>()?.text ?? go.GetComponent<Text>()?.text ?? "";
-            if (text.Length > 0) Console.WriteLine("  " + PathOf(go) + ": " + text.Replace("\n", " / "));
-            else if (all) Console.WriteLine("  " + PathOf(go));
+            string line = "  " + PathOf(go) + (text.Length > 0 ? ": " + text.Replace("\n", " / ") : "");
+            if (what != null && what != "all")
+            {
+                if (go.name == what) Console.WriteLine(line + (go.activeInHierarchy ? "" : " (hidden)"));
+            }
+            else if (go.activeInHierarchy && (text.Length > 0 || what == "all")) Console.WriteLine(line);
         }
     }
 

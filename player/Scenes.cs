@@ -8,6 +8,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Localization;
 using UnityEngine.Localization.Settings;
+using UnityEngine.UI;
 
 public static partial class Scenes
 {
@@ -92,7 +93,7 @@ public static partial class Scenes
     {
         Add<AudioManager>("AudioManager", setup: Audio);
         Add<DialogManager>("DialogManager");
-        Add<OptionsManager>("OptionsManager", setup: o => o.gameObject.AddComponent<Canvas>(),
+        Add<OptionsManager>("OptionsManager", setup: o => { o.gameObject.AddComponent<Canvas>(); o.gameObject.AddComponent<DebugWriter>(); },
             sizes: new Dictionary<string, int> { { "R_panels", 15 }, { "Button_Texts", 15 }, { "Layer_panels", 2 }, { "displayImages", 3 } },
             skip: new[] { "equipment", "codex", "boonStart" });
     }
@@ -150,8 +151,21 @@ public static partial class Scenes
         MainCamera();
         Add<LoadManager>("LoadManager");
         Managers();
-        Add<CreditsScroller>("Credits", "Credits", setup: c => c.scrollSpeeds = new float[] { 50f, 100f, 200f },
+        Add<CreditsScroller>("Credits", "Credits", setup: c =>
+        {
+            c.scrollSpeeds = new float[] { 50f, 100f, 200f };
+            c.scrollRect = Wiring.Make("CreditsScroll", c.transform).AddComponent<ScrollRect>();
+            c.scrollRect.content = (RectTransform)Wiring.Make("CreditsText", c.scrollRect.transform).transform;
+            c.scrollRect.content.sizeDelta = new Vector2(800f, 600f);
+        },
             sizes: new Dictionary<string, int> { { "speedValveSprites", 3 } });
+        Add<CursorControler>("Cursor");
+        Add<MoveSky>("Sky", setup: sky => { sky.howFarToMove = -400; sky.speed = 20f; }, sizes: new Dictionary<string, int> { { "ObjectsToLoop", 2 } });
+        Add<MenuIslandMover>("Island", setup: island =>
+        {
+            island.amplitudeX = 2f; island.amplitudeY = 4f; island.speedMin = 0.02f; island.speedMax = 0.05f;
+            island.rngAmplitude = 1f; island.rngSpeed = 0.01f; island.distanceToBeMovedInit = 1f;
+        });
         Add<HideObjects>("HideObjects", sizes: new Dictionary<string, int> { { "hideIfNotDeveloping", 1 }, { "hideIfPrologue", 1 },
             { "hideIfNotPrologue", 1 }, { "hideIfDemo", 1 }, { "hideIfNotDemo", 1 } });
     }

@@ -469,6 +469,8 @@ public class OptionsManager : MonoBehaviour
     {
         AudioManager.instance.PlaySound("button_sound");
         ChangeDisplayOption(toWhich);
+        GM.key_Data.displaySetting = toWhich;
+        saveSettingsOnExit = true;
     }
 
     public void ChangeDisplayOption(int toWhich)

@@ -37,7 +37,16 @@ namespace UnityEngine
         /// <summary>Set by Quit; the host ends its frame loop.</summary>
         public static bool quitRequested;
 
-        internal static void Raise(string condition, string stackTrace, LogType type) => logMessageReceived?.Invoke(condition, stackTrace, type);
+        /// <summary>A listener that fails does not break the code that logged; its exception is printed.</summary>
+        internal static void Raise(string condition, string stackTrace, LogType type)
+        {
+            if (logMessageReceived == null) return;
+            foreach (LogCallback listener in logMessageReceived.GetInvocationList())
+            {
+                try { listener(condition, stackTrace, type); }
+                catch (Exception e) { Console.WriteLine("[Exception] " + e.GetType().Name + ": " + e.Message); }
+            }
+        }
 
         public static void OpenURL(string url) => Console.WriteLine("[OpenURL] " + url);
 
