@@ -1,13 +1,184 @@
-// The console player's part of the engine: the Flight scene (see Scenes.cs).
+// The console player's part of the engine: the Flight scene (see Scenes.cs), the island map of a
+// story run. Its objects carry the tags the code finds them by (Equipment, BoonStart, PrimalInfo,
+// Codex); the rocks backdrop is one animated object shared by the run and the equipment panel;
+// the animators declare the states the code plays and the events their clips send (the map's
+// move ends in MapManager.FinishMoving, an exploding island hides itself, the currency valve
+// calls Slide/CenterArrow/ValveInitiated/ValveOut). CodexPanel builds the codex for this scene
+// and the hub.
+using System;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 
 public static partial class Scenes
 {
     static void Flight()
     {
+        // The recruit and enemy pools by biome (fire, nature, arcana, desert, ice, then the bots):
+        // the game data holds one tier I and one tier II primal per colour but red, and the bots
+        // are its only tier 0 creatures.
+        string[] bots = { "JoustingBot", "GunnerBot" };
+        string[] none = new string[0];
+        string[][] tierIPrimals = { none, new[] { "FlowerMan" }, new[] { "CrystalFrog" }, new[] { "Moth" }, new[] { "IceGolem" }, bots };
+        string[][] tierIIPrimals = { none, new[] { "FlowerMan2" }, new[] { "CrystalFrog2" }, new[] { "Moth2" }, new[] { "IceGolem2" } };
         MainCamera();
-        Add<FlightManager>("FlightManager");
+        FlightManager flight = Add<FlightManager>("FlightManager", setup: f =>
+        {
+            f.primalsTier0 = Pools(bots, bots, bots, bots, bots, bots);
+            f.primalsTier1 = Pools(tierIPrimals);
+            f.primalsTier2 = Pools(tierIIPrimals);
+            f.primalsTier3 = Pools(none, none, none, none, none);
+        }, sizes: new Dictionary<string, int> { { "pillarsObjs", 3 }, { "pillarSprsInOrder", 15 }, { "perches", 5 },
+            { "BankTextObjs", 2 }, { "regionTextSprs", 5 } });
         Managers();
+
+        // The rocks: entered at Rocks_Idle2 (away), as the controller's default state.
+        GameObject rocks = Wiring.Placeholder("Rocks", null);
+        Animator rocksAnimator = rocks.GetComponent<Animator>();
+        rocksAnimator.AddState("Rocks_Idle", 1f, true);
+        rocksAnimator.AddState("Rocks_Idle2", 1f, true);
+        rocksAnimator.AddState("Rocks_In", 0.5f, false);
+        rocksAnimator.AddState("Rocks_Away", 0.5f, false);
+        rocksAnimator.Play("Rocks_Idle2");
+        flight.rocksObj = rocks;
+
+        Add<MapManager>("Map", setup: m =>
+        {
+            Animator anim = m.gameObject.AddComponent<Animator>();
+            anim.AddState("Map_MoveIslands", 1f, false, new AnimationEvent { time = 1f, functionName = "FinishMoving" });
+            anim.AddState("Map_Idle", 1f, true);
+            m.buttons = new GameObject[28];
+            for (int i = 0; i < m.buttons.Length; i++)
+            {
+                GameObject island = Wiring.Placeholder("Island" + i, m.transform);
+                island.AddComponent<islandExploder>();
+                Animator islandAnim = island.GetComponent<Animator>();
+                for (int row = 0; row < 7; row++)
+                {
+                    islandAnim.AddState("Map_IslandIdle" + row, 2f, true);
+                    islandAnim.AddState("Map_IslandExplode" + row + "1", 0.5f, false, new AnimationEvent { time = 0.5f, functionName = "HideIsland" });
+                }
+                m.buttons[i] = island;
+            }
+            m.islandGlows = new Animator[4];
+            for (int i = 0; i < m.islandGlows.Length; i++)
+            {
+                m.islandGlows[i] = Wiring.Placeholder("IslandGlow" + i, m.transform).GetComponent<Animator>();
+                m.islandGlows[i].AddState("map_island_glow", 1f, false);
+            }
+            string[] encounters = Enum.GetNames(typeof(mapEncounter));
+            m.names = encounters.Select(e => "encounter_" + e).ToArray();
+            m.descriptions = encounters.Select(e => "encounter_" + e + "_description").ToArray();
+            m.tooltip = Inactive("Tooltip", m.transform);
+            m.combatTooltip = Inactive("CombatTooltip", m.transform);
+        }, sizes: new Dictionary<string, int> { { "lines", 60 }, { "buttonSprites", 12 }, { "buttonHighlightedSprites", 12 },
+            { "buttonPressedSprites", 12 }, { "primalNumber", 4 } }, skip: "connectionLevels");
+
+        Add<CurrencyValve>("CurrencyValve", setup: v =>
+        {
+            Animator anim = v.gameObject.AddComponent<Animator>();
+            anim.AddState("currencyValve_In", 1f, false,
+                new AnimationEvent { time = 0.1f, functionName = "Slide" },
+                new AnimationEvent { time = 0.6f, functionName = "CenterArrow" },
+                new AnimationEvent { time = 1f, functionName = "ValveInitiated" });
+            anim.AddState("currencyValve_Done", 0.5f, false);
+            anim.AddState("currencyValve_Out", 1f, false, new AnimationEvent { time = 1f, functionName = "ValveOut" });
+            v.angleMax = 90f;
+            v.timeOfRolling = 3f;
+            v.timeBetweenRolls = 0.4f;
+            v.rotateSpeed = 360f;
+            v.firework = Engine.NewPrefab("Firework");
+            v.firework.AddComponent<SpriteRenderer>();
+            v.button = Inactive("ClaimButton", v.transform);
+            v.buttonSpin = Inactive("SpinButton", v.transform);
+            v.gameObject.SetActive(false);
+        }, sizes: new Dictionary<string, int> { { "icons", 3 }, { "sprites", 2 }, { "glowSprs", 2 }, { "fireworkPlacements", 2 } });
+
+        GameObject equipmentPanel = Inactive("EquipmentPanel", null);
+        EquipmentManager equipment = Add<EquipmentManager>("Equipment", "Equipment", setup: e =>
+        {
+            e.rocksObj = rocks;
+            var slots = new GameObject[8];
+            var bars = new GameObject[8];
+            var leave = new GameObject[8];
+            for (int i = 0; i < 8; i++)
+            {
+                slots[i] = Wiring.Placeholder("PrimalSlot" + i, equipmentPanel.transform);
+                bars[i] = Wiring.Placeholder("HpBar" + i, equipmentPanel.transform);
+                Register(bars[i].AddComponent<HP_Equipment>());
+                leave[i] = Wiring.Placeholder("LeaveButton" + i, equipmentPanel.transform);
+            }
+            SetPrivate(e, "equipmentMainObj", equipmentPanel);
+            SetPrivate(e, "primalSlots", slots);
+            SetPrivate(e, "hpBars", bars);
+            SetPrivate(e, "leaveButtons", leave);
+            SetPrivate(e, "excessPrimalText", Inactive("ExcessPrimalText", equipmentPanel.transform));
+            SetPrivate(e, "buffSlots", Enumerable.Range(0, 8).Select(i => Wiring.Placeholder("BuffSlot" + i, equipmentPanel.transform)).ToArray());
+        });
+        flight.equipmentObj = equipment.gameObject;
+
+        Add<BuffsManager>("BuffsManager", setup: b => b.isFlight = true);
+
+        BuffsSO buffsData = Wiring.Asset<BuffsSO>();
+        buff[] buffsInOrder = buffsData.tiers.SelectMany(t => t.buffsInTier).Select(s => s.buff).Distinct().ToArray();
+        PrimalInfo primalInfo = Add<PrimalInfo>("PrimalInfo", "PrimalInfo", setup: p =>
+        {
+            p.equipment = equipment.gameObject;
+            p.fManagerObj = flight.gameObject;
+            p.distance = 177;
+            p.rerollPriceBase = 25;
+            p.keywords = new[] { "keyword_range", "keyword_damage", "keyword_shield", "keyword_mana", "keyword_melee", "keyword_boss" };
+            p.primalInfoPanels = Wiring.Asset<PrimalsSO>().primalsInfo
+                .Select(info => new primalInfoPanel { name = info.primalName, obj = Inactive("Panel_" + info.primalName, p.transform) }).ToArray();
+            p.buffsInOrder = buffsInOrder;
+            p.buffInfoPanels = buffsInOrder.Select(b => Inactive("Panel_" + b, p.transform)).ToArray();
+            p.additionalInfo = Inactive("AdditionalInfo", p.transform);
+            p.finishTradingButton = Inactive("FinishTrading", p.transform);
+            p.merchantObj = Inactive("Merchant", p.transform);
+            p.gameObject.SetActive(false);
+        }, sizes: new Dictionary<string, int> { { "infoTitle", 4 }, { "infoText", 4 }, { "infoIcon", 4 }, { "manaCrystals", 20 },
+            { "netManaObjects", 4 }, { "borderObjects", 3 }, { "borderIntractObjects", 3 }, { "soldOutObjects", 3 }, { "priceObjects", 3 },
+            { "priceBackdropObjects", 3 }, { "priceBackdropObjectsD", 2 }, { "hpText", 3 }, { "tokenHandlers", 4 }, { "currencies", 2 },
+            { "merchantSpr", 5 } });
+        flight.PrimalInfoGo = primalInfo.gameObject;
+
+        Add<BoonsStart>("BoonsStart", "BoonStart", setup: b =>
+        {
+            b.eventPanelMainObj = Inactive("BoonsPanel", b.transform);
+            b.eventPanel = Inactive("BoonsPanelInner", b.eventPanelMainObj.transform);
+            b.eventPanelSecondObj = Wiring.Placeholder("BoonsPanelBackdrop", b.eventPanelMainObj.transform);
+            b.primalInfoCanvas = primalInfo.gameObject;
+            b.buffIcons = buffsInOrder;
+        }, sizes: new Dictionary<string, int> { { "buffIconsGo", 4 }, { "buffBordersGo", 4 }, { "buffStarsGo", 12 },
+            { "buffIconsSpr", buffsInOrder.Length }, { "buffStarsSpr", 4 }, { "buffBordersSpr", 3 } });
+
+        CodexPanel(equipment.gameObject, "upgrades", "eventManager");
     }
+
+    /// <summary>
+    /// The codex panel (tag Codex) with its gif previews on the same object: 50 atlas icons, each
+    /// with its star as last child. skip names the fields this scene has nothing for.
+    /// </summary>
+    static Codex CodexPanel(GameObject equipment, params string[] skip)
+    {
+        return Add<Codex>("Codex", "Codex", setup: c =>
+        {
+            Register(c.gameObject.AddComponent<GifsManager>(), new Dictionary<string, int> { { "gifs", 50 } });
+            GameObject main = Inactive("CodexPanel", c.transform);
+            SetPrivate(c, "codexMainObj", main);
+            SetPrivate(c, "equipment", equipment);
+            SetPrivate(c, "allPrimalObjs", Enumerable.Range(0, 50).Select(i =>
+            {
+                GameObject icon = Wiring.Placeholder("AtlasIcon" + i, main.transform);
+                Wiring.Placeholder("Star", icon.transform);
+                return icon;
+            }).ToArray());
+            SetPrivate(c, "starHoverPanel", Inactive("StarHoverPanel", main.transform));
+        }, sizes: new Dictionary<string, int> { { "ribbonObjs", 4 }, { "ribbonTextObjs", 4 }, { "infoTitle", 4 }, { "infoText", 4 },
+            { "infoIcon", 4 }, { "manaCrystals", 20 }, { "netManaObjects", 4 }, { "primalStars", 5 }, { "primalStats", 6 },
+            { "primalStarsSprs", 6 }, { "primalPortraitSprs", 50 }, { "tokenHandlers", 4 } }, skip: skip);
+    }
+
+    static FlightManager.primalRecruitBase[] Pools(params string[][] names) =>
+        names.Select(n => new FlightManager.primalRecruitBase(n)).ToArray();
 }

@@ -1,8 +1,9 @@
 using UnityEngine;
+using UnityEngine.SceneManagement;
 
 /// <summary>
-/// The hub (Base scene, tag "EcentManager"): marks the scene as the hamlet and holds the event
-/// panel the hub opens with.
+/// The hub (Base scene, tag "EcentManager"): marks the scene as the hamlet, holds the event
+/// panel the hub opens with, and sends the player off on the next run.
 /// </summary>
 public class EventManager : MonoBehaviour
 {
@@ -17,5 +18,16 @@ public class EventManager : MonoBehaviour
     public void CloseEventPanel()
     {
         eventPanel.SetActive(false);
+    }
+
+    /// <summary>
+    /// Leaves the hub for the run map, where the new story starts.
+    /// </summary>
+    public void StartRun()
+    {
+        AudioManager.instance.PlaySound("button_sound");
+        AudioManager.instance.PlaySound("bell");
+        AudioManager.instance.PlayMusic(MusicType.fly);
+        SceneManager.LoadScene("Flight");
     }
 }

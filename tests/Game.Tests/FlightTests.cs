@@ -1,0 +1,285 @@
+using System.Linq;
+using TMPro;
+using UnityEngine;
+using Xunit;
+
+/// <summary>The island map of a story run, played from the menu as a player would.</summary>
+public class FlightTests
+{
+    /// <summary>Menu → prologue → Flight, with the opening fly chat read through.</summary>
+    static FlightManager EnterPrologue(bool returningPlayer = false)
+    {
+        Session.Launch();
+        GM.key_Data.firstTimePlaying = !returningPlayer;
+        Session.Find<LoadManager>().StartPrologue();
+        Session.Run(1.2f);
+        SkipDialog();
+        return Session.Find<FlightManager>();
+    }
+
+    static void SkipDialog()
+    {
+        for (int i = 0; i < 10 && GM.showingDialog; i++) Session.Key("<Keyboard>/space");
+    }
+
+    /// <summary>Clicks an island of the first row and presses go.</summary>
+    static void Travel(FlightManager flight, int island)
+    {
+        flight.mm.ClickOnButton(island);
+        flight.GoToNextChoice();
+        Session.Run(0.1f);
+    }
+
+    static string Text(string name) => GameObject.Find(name).GetComponent<TextMeshProUGUI>().text;
+
+    [Fact]
+    public void PrologueOpensTheMapOnceTheFlyChatIsRead()
+    {
+        Session.Launch();
+        Session.Find<LoadManager>().StartPrologue();
+        Session.Run(1.2f);
+        FlightManager flight = Session.Find<FlightManager>();
+
+        Assert.Equal("Flight", Engine.activeScene);
+        Assert.Equal("prologue0", GM.key_Data.pathName);
+        Assert.Equal(new[] { "IceGolem" }, GM.key_Data.team.Select(p => p.primalName));
+        Assert.Same(GM.key_Data.currentRun.PremadeChoices, flight.mm.choices);
+        Assert.Equal(flight.mm.buttonSprites[(int)mapEncounter.gold], flight.mm.buttons[2].GetComponent<UnityEngine.UI.Image>().sprite);
+        Assert.False(flight.mm.buttons[4 * 3].activeSelf);
+        Assert.True(GM.showingDialog);
+        Assert.False(flight.mm.canGoForward);
+
+        SkipDialog();
+
+        Assert.False(GM.showingDialog);
+        Assert.True(flight.mm.canGoForward);
+        Assert.Empty(Session.errors);
+    }
+
+    [Fact]
+    public void DialogIsTheMostImportantReachedOneAndHandsOnToTheRun()
+    {
+        Session.Launch();
+        Session.Find<LoadManager>().StartPrologue();
+        Session.Run(1.2f);
+
+        // flyChat holds an always-there chat (0), a first-flight chat (1, not repeatable) and an
+        // after-the-first-boss chat (5) whose criterium a new player has not reached.
+        Assert.Equal("Islands ahead. Pick where we land.", Text("phraseText"));
+        Session.Key("<Keyboard>/space");
+        Assert.Equal("Choose carefully.", Text("phraseText"));
+        Assert.False(Session.Find<FlightManager>().mm.canGoForward);
+        Session.Key("<Keyboard>/space");
+        Assert.True(Session.Find<FlightManager>().mm.canGoForward);
+
+        OptionsManager.instance.GoToMenu();
+        Session.Run(0.1f);
+        Session.Find<LoadManager>().ContinueRun();
+        Session.Run(1.2f);
+
+        Assert.Equal("Flight", Engine.activeScene);
+        Assert.Equal("The wind carries us on.", Text("phraseText"));
+        Session.Key("<Keyboard>/space");
+        Assert.False(GM.showingDialog);
+        Assert.True(Session.Find<FlightManager>().mm.canGoForward);
+        Assert.Empty(Session.errors);
+    }
+
+    [Fact]
+    public void RecruitJoinsTheTeamThenSpeaksAndTheMapMovesOn()
+    {
+        FlightManager flight = EnterPrologue();
+        Travel(flight, 0);
+        string recruit = flight.primalsToChoose[0];
+
+        Session.Find<PrimalInfo>().ChoosePrimal(0);
+        Session.Run(1.1f);
+
+        Assert.Equal(new[] { "IceGolem", recruit }, GM.key_Data.team.Select(p => p.primalName));
+        Assert.Equal(1, GM.key_Data.pathProgression);
+        Assert.True(GM.showingDialog);
+        SkipDialog();
+        Session.Run(6f);
+        Assert.Equal(1, flight.mm.iterator);
+        Assert.True(flight.mm.canGoForward);
+        // From the first column only the next row's first two islands can be reached; the third
+        // explodes and is gone from the run.
+        Assert.True(flight.mm.buttons[1].activeSelf);
+        Assert.False(flight.mm.buttons[2].activeSelf);
+        Assert.Equal(mapEncounter.empty, GM.key_Data.currentRun.PremadeChoices[1].encounters[2]);
+        Assert.Empty(Session.errors);
+    }
+
+    [Fact]
+    public void BoonIsAddedAndTheMapMovesOn()
+    {
+        FlightManager flight = EnterPrologue();
+        Travel(flight, 1);
+        buff offered = flight.buffsToChoose[1];
+
+        Session.Find<PrimalInfo>().ChoosePrimal(1);
+        Session.Run(5f);
+
+        Assert.Equal(new[] { offered }, GM.key_Data.buffs);
+        Assert.Equal(1, GM.key_Data.pathProgression);
+        Assert.Equal(1, flight.mm.iterator);
+        Assert.Empty(Session.errors);
+    }
+
+    [Fact]
+    public void GoldValveSpinsAndPaysWhatItShows()
+    {
+        FlightManager flight = EnterPrologue();
+        Travel(flight, 2);
+        Session.Run(1f);
+        CurrencyValve valve = Session.Find<CurrencyValve>();
+
+        Assert.True(valve.buttonSpin.activeSelf);
+        valve.Spin();
+        Session.Run(3.5f);
+        Assert.True(valve.button.activeSelf);
+        int shown = int.Parse(valve.textNow.text);
+        valve.ClaimReward();
+        Session.Run(1.1f);
+
+        Assert.InRange(shown, 20, 40);
+        Assert.Equal(shown, GM.key_Data.cash);
+        Assert.Equal(shown.ToString(), flight.BankTextObjs[0].GetComponent<TextMeshProUGUI>().text);
+        Assert.False(valve.gameObject.activeSelf);
+        Assert.Equal(1, GM.key_Data.pathProgression);
+        Session.Run(4.6f);
+        Assert.Equal(1, flight.mm.iterator);
+        Assert.Empty(Session.errors);
+    }
+
+    [Theory]
+    [InlineData(5, 20, false)]
+    [InlineData(25, 30, true)]
+    public void HealRaisesTheTeamByTheShownShareUpToFull(int health, int healed, bool full)
+    {
+        FlightManager flight = EnterPrologue(returningPlayer: true);
+        GM.key_Data.team[0].health = health;
+        GM.key_Data.team[0].maxHealth = false;
+
+        Travel(flight, 0);
+        Session.Run(2f);
+
+        Assert.Equal(50, flight.mm.healAmountInt);
+        Assert.Equal(healed, GM.key_Data.team[0].health);
+        Assert.Equal(full, GM.key_Data.team[0].maxHealth);
+        Assert.Equal(1, GM.key_Data.pathProgression);
+        Assert.False(Session.Find<EquipmentManager>().equipmentOpen);
+        Session.Run(4.6f);
+        Assert.Equal(1, flight.mm.iterator);
+        Assert.Empty(Session.errors);
+    }
+
+    [Fact]
+    public void MerchantSellsACreatureForItsPriceAndTheMapMovesOnWhenLeft()
+    {
+        FlightManager flight = EnterPrologue(returningPlayer: true);
+        GM.key_Data.cash = 100;
+        Travel(flight, 1);
+        Session.Run(2f);
+        PrimalInfo merchant = Session.Find<PrimalInfo>();
+        string creature = flight.primalsToChoose[1];
+        int price = int.Parse(merchant.priceObjects[1].GetComponent<TextMeshProUGUI>().text);
+
+        Assert.True(GM.showingDialog);
+        SkipDialog();
+        merchant.ChoosePrimal(1);
+
+        Assert.Equal(new[] { "IceGolem", creature }, GM.key_Data.team.Select(p => p.primalName));
+        Assert.Equal(100 - price, GM.key_Data.cash);
+        Assert.True(merchant.soldOutObjects[1].activeSelf);
+        Assert.Equal(0, GM.key_Data.pathProgression);
+
+        merchant.FinishTrading();
+        Assert.Equal(1, GM.key_Data.pathProgression);
+        Assert.False(merchant.gameObject.activeSelf);
+        Session.Run(4.6f);
+        Assert.Equal(1, flight.mm.iterator);
+        Assert.Empty(Session.errors);
+    }
+
+    [Fact]
+    public void MerchantSellsNothingBeyondTheCashOnHand()
+    {
+        FlightManager flight = EnterPrologue(returningPlayer: true);
+        GM.key_Data.cash = 10;
+        Travel(flight, 1);
+        Session.Run(2f);
+
+        Session.Find<PrimalInfo>().ChoosePrimal(1);
+
+        Assert.Single(GM.key_Data.team);
+        Assert.Equal(10, GM.key_Data.cash);
+        Assert.Empty(Session.errors);
+    }
+
+    [Fact]
+    public void CombatLoadsTheFightWithTheEnemiesThenTheTeam()
+    {
+        Session.Launch();
+        Session.Find<LoadManager>().ContinueRun();
+        Session.Run(1.2f);
+        SkipDialog();
+        FlightManager flight = Session.Find<FlightManager>();
+
+        flight.mm.ClickOnButton(1);
+        flight.GoToNextChoice();
+        Assert.Empty(Session.errors);
+        Session.Run(0.02f);
+
+        Assert.Equal("FightScene", Engine.activeScene);
+        Assert.Equal("random1", GM.mapToLoad);
+        Assert.Equal(new[] { "JoustingBot", "GunnerBot", "IceGolem" }, GM.primalsToFetch.Select(p => p.primalName));
+        Assert.Equal(new[] { 1, 1, 0 }, GM.primalsToFetch.Select(p => p.team));
+    }
+
+    [Fact]
+    public void KeyIOpensAndClosesTheTeamPanel()
+    {
+        EnterPrologue();
+        EquipmentManager equipment = Session.Find<EquipmentManager>();
+
+        Session.Key("<Keyboard>/i");
+        Assert.True(equipment.equipmentOpen);
+        Assert.Equal("30/ 30", Text("textHolder1"));
+        Session.Key("<Keyboard>/i");
+        Assert.False(equipment.equipmentOpen);
+        Assert.Empty(Session.errors);
+    }
+
+    [Fact]
+    public void EighthPrimalWaitsUntilOneLeavesThenTheRunGoesOn()
+    {
+        FlightManager flight = EnterPrologue();
+        for (int i = 0; i < 6; i++) GM.key_Data.team.Add(new primalToSpawn(0, "Moth", 60, true, false));
+        Travel(flight, 0);
+        string recruit = flight.primalsToChoose[2];
+
+        Session.Find<PrimalInfo>().ChoosePrimal(2);
+        Session.Run(1.1f);
+        EquipmentManager equipment = Session.Find<EquipmentManager>();
+
+        Assert.Equal(8, GM.key_Data.team.Count);
+        Assert.True(GM.dealingWithExcessPrimal);
+        Assert.True(equipment.equipmentOpen);
+        Assert.Equal(0, GM.key_Data.pathProgression);
+        Assert.False(GM.showingDialog);
+        Session.Key("<Keyboard>/i");
+        Assert.True(equipment.equipmentOpen);
+
+        equipment.LeavePrimal(0);
+        Session.Run(1.1f);
+
+        Assert.Equal(7, GM.key_Data.team.Count);
+        Assert.Equal(recruit, GM.key_Data.team[6].primalName);
+        Assert.False(GM.dealingWithExcessPrimal);
+        Assert.False(equipment.equipmentOpen);
+        Assert.Equal(1, GM.key_Data.pathProgression);
+        Assert.True(GM.showingDialog);
+        Assert.Empty(Session.errors);
+    }
+}
