@@ -167,18 +167,23 @@ public static class Program
 
     /// <summary>
     /// Prints the scene and what is on screen: the active texts; with "all" every active object;
-    /// with a name, each object of that name, shown or hidden.
+    /// with a name, each object of that name (or that name and a number), shown or hidden, with
+    /// its text and its sprite.
     /// </summary>
     static void Show(string what)
     {
         Console.WriteLine("scene " + Engine.activeScene);
         foreach (GameObject go in Engine.SceneObjects())
         {
-            string text = go.GetComponent<TextMeshProUGUI>()?.text ?? go.GetComponent<Text>()?.text ?? "";
+            // A text drawn fully transparent is not on screen.
+            TextMeshProUGUI tmp = go.GetComponent<TextMeshProUGUI>();
+            string text = tmp != null ? (tmp.color.a > 0f ? tmp.text : "") : go.GetComponent<Text>()?.text ?? "";
             string line = "  " + PathOf(go) + (text.Length > 0 ? ": " + text.Replace("\n", " / ") : "");
             if (what != null && what != "all")
             {
-                if (go.name == what) Console.WriteLine(line + (go.activeInHierarchy ? "" : " (hidden)"));
+                if (go.name != what && !(go.name.StartsWith(what) && go.name.Substring(what.Length).All(char.IsDigit))) continue;
+                Sprite sprite = go.GetComponent<Image>()?.sprite ?? go.GetComponent<SpriteRenderer>()?.sprite;
+                Console.WriteLine(line + (sprite != null ? " [" + sprite.name + "]" : "") + (go.activeInHierarchy ? "" : " (hidden)"));
             }
             else if (go.activeInHierarchy && (text.Length > 0 || what == "all")) Console.WriteLine(line);
         }

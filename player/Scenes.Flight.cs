@@ -69,9 +69,10 @@ public static partial class Scenes
             string[] encounters = Enum.GetNames(typeof(mapEncounter));
             m.names = encounters.Select(e => "encounter_" + e).ToArray();
             m.descriptions = encounters.Select(e => "encounter_" + e + "_description").ToArray();
+            m.buttonSprites = encounters.Select(e => new Sprite { name = "island_" + e }).ToArray();
             m.tooltip = Inactive("Tooltip", m.transform);
             m.combatTooltip = Inactive("CombatTooltip", m.transform);
-        }, sizes: new Dictionary<string, int> { { "lines", 60 }, { "buttonSprites", 12 }, { "buttonHighlightedSprites", 12 },
+        }, sizes: new Dictionary<string, int> { { "lines", 60 }, { "buttonHighlightedSprites", 12 },
             { "buttonPressedSprites", 12 }, { "primalNumber", 4 } }, skip: "connectionLevels");
 
         Add<CurrencyValve>("CurrencyValve", setup: v =>

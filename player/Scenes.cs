@@ -79,6 +79,26 @@ public static partial class Scenes
         if (skip.Length > 0) toSkip[component] = skip;
     }
 
+    /// <summary>A placeholder that starts switched off in the scene, until the code shows it.</summary>
+    static GameObject Inactive(string name, Transform parent)
+    {
+        GameObject go = Wiring.Placeholder(name, parent);
+        go.SetActive(false);
+        return go;
+    }
+
+    /// <summary>count such placeholders, named with their index.</summary>
+    static GameObject[] Inactive(string name, Transform parent, int count)
+    {
+        var objects = new GameObject[count];
+        for (int i = 0; i < count; i++) objects[i] = Inactive(name + i, parent);
+        return objects;
+    }
+
+    /// <summary>Sets a serialized field the scene holds, private or not.</summary>
+    static void SetPrivate(object target, string field, object value) =>
+        target.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public).SetValue(target, value);
+
     /// <summary>The camera every scene has, tagged MainCamera.</summary>
     static Camera MainCamera()
     {
@@ -93,7 +113,13 @@ public static partial class Scenes
     {
         Add<AudioManager>("AudioManager", setup: Audio);
         Add<DialogManager>("DialogManager");
-        Add<OptionsManager>("OptionsManager", setup: o => { o.gameObject.AddComponent<Canvas>(); o.gameObject.AddComponent<DebugWriter>(); },
+        Add<OptionsManager>("OptionsManager", setup: o =>
+            {
+                o.gameObject.AddComponent<Canvas>();
+                o.gameObject.AddComponent<DebugWriter>();
+                // The skirmish builder's starting maps, a data asset of their own.
+                SetPrivate(o, "baseMaps", Wiring.Read<MapSO>("baseMaps.json"));
+            },
             sizes: new Dictionary<string, int> { { "R_panels", 15 }, { "Button_Texts", 15 }, { "Layer_panels", 2 }, { "displayImages", 3 } },
             skip: new[] { "equipment", "codex", "boonStart" });
     }

@@ -2287,9 +2287,8 @@ public class MovePrimal : MonoBehaviour
             yield return new WaitForSeconds(0.01f);
         }
 
-        // The freed cell is left alone when the stored coordinates are off the array. Index 0 is
-        // also skipped because of the <= 0 test.
-        if ((y * mapRenderer.gridSize + x + 1 > mapRenderer.blockArray.Length || y * mapRenderer.gridSize + x <= 0)) //we only set the ground underneath the primal to become default when it has not fallen into the void
+        // The freed cell is left alone when the stored coordinates are off the array.
+        if ((y * mapRenderer.gridSize + x + 1 > mapRenderer.blockArray.Length || y * mapRenderer.gridSize + x < 0)) //we only set the ground underneath the primal to become default when it has not fallen into the void
         {
 
         }

@@ -421,13 +421,13 @@ public class arenaManager : MonoBehaviour
             // The portrait of the previous right pick is redrawn from lastHighlightedPrimal, which
             // holds the last highlighted creature and not necessarily that pick.
             portraitsRight[currentPrimal - 1].GetComponent<SpriteRenderer>().sprite = portraitSpr[lastHighlightedPrimal];
-            if (chosenPrimalsL.Count > 1)
+            if (chosenPrimalsR.Count > 1)
             {
-                chosenPrimalsL.RemoveAt(chosenPrimalsL.Count - 1);
+                chosenPrimalsR.RemoveAt(chosenPrimalsR.Count - 1);
             }
-            else if(chosenPrimalsL.Count == 1)
+            else if(chosenPrimalsR.Count == 1)
             {
-                chosenPrimalsL.RemoveAt(0);
+                chosenPrimalsR.RemoveAt(0);
             }
             currentTeam = team.right;
             currentPrimal--;
@@ -438,13 +438,13 @@ public class arenaManager : MonoBehaviour
         {
             portraitsRight[currentPrimal].GetComponent<SpriteRenderer>().sprite = null;
             portraitsLeft[currentPrimal].GetComponent<SpriteRenderer>().sprite = portraitSpr[lastHighlightedPrimal];
-            if (chosenPrimalsR.Count > 1)
+            if (chosenPrimalsL.Count > 1)
             {
-                chosenPrimalsR.RemoveAt(chosenPrimalsR.Count - 1);
+                chosenPrimalsL.RemoveAt(chosenPrimalsL.Count - 1);
             }
-            else if (chosenPrimalsR.Count == 1)
+            else if (chosenPrimalsL.Count == 1)
             {
-                chosenPrimalsR.RemoveAt(0);
+                chosenPrimalsL.RemoveAt(0);
             }
             currentTeam = team.left;
             primalHighlightTransform.position = new Vector3(portraitSlotsLeft[currentPrimal].transform.position.x, portraitSlotsLeft[currentPrimal].transform.position.y, 0);
