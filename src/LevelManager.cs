@@ -833,10 +833,9 @@ public partial class LevelManager : MonoBehaviour
                 if (mapRenderer.spawnHexes1.Count > 1) {
 
 
-                    // Random.Range with int arguments excludes the upper bound, so passing Count-1
-                    // means the last hex in spawnHexes1 is never picked here; with exactly two
-                    // hexes the first one is always chosen.
-                    Clicked2(mapRenderer.spawnHexes1[UnityEngine.Random.Range(0, mapRenderer.spawnHexes1.Count-1)]);
+                    // Random.Range with int arguments excludes the upper bound, so Count lets any
+                    // hex of spawnHexes1 be picked.
+                    Clicked2(mapRenderer.spawnHexes1[UnityEngine.Random.Range(0, mapRenderer.spawnHexes1.Count)]);
                      
                 }
                 else {

@@ -599,7 +599,7 @@ public class MapRenderer : MonoBehaviour
             }
             else if (singleChunk == chunk.left)
             {
-                rndm = UnityEngine.Random.Range(0, leftChunks.Count - 1);
+                rndm = UnityEngine.Random.Range(0, leftChunks.Count);
                 hexArray[whichHexY * 10 + whichHexX] = leftChunks[rndm].hexes[0];
                 hexArray[whichHexY * 10 + whichHexX + 1] = leftChunks[rndm].hexes[1];
                 hexArray[whichHexY * 10 + whichHexX + 10] = leftChunks[rndm].hexes[2];
@@ -609,7 +609,7 @@ public class MapRenderer : MonoBehaviour
             {
                 // Right chunks reuse the left table read in reverse (3, 2, 1, 0). This mirrors the
                 // piece diagonally instead of needing a separate table.
-                rndm = UnityEngine.Random.Range(0, leftChunks.Count - 1);
+                rndm = UnityEngine.Random.Range(0, leftChunks.Count);
                 hexArray[whichHexY * 10 + whichHexX] = leftChunks[rndm].hexes[3];
                 hexArray[whichHexY * 10 + whichHexX + 1] = leftChunks[rndm].hexes[2];
                 hexArray[whichHexY * 10 + whichHexX + 10] = leftChunks[rndm].hexes[1];
@@ -617,7 +617,7 @@ public class MapRenderer : MonoBehaviour
             }
             else if (singleChunk == chunk.any)
             {
-                rndm = UnityEngine.Random.Range(0, anyChunks.Count - 1);
+                rndm = UnityEngine.Random.Range(0, anyChunks.Count);
 
                 // Any-chunks are flipped the same way at random, so each table entry can appear in
                 // either orientation.

@@ -563,8 +563,8 @@ public class MovePrimal : MonoBehaviour
 
         // This is the off-grid test. The index is out of range, or the creature would leave the
         // left or right edge. The edge tests stop a move at the row end from wrapping onto the
-        // next row's first cell. The +1 also treats the last array cell as off-grid.
-        if (blockArrayPointer + 1 >= mapRenderer.blockArray.Length || blockArrayPointer < 0 || x == mapRenderer.gridSize - 1 && xMov > 0 || x == 0 && xMov < 0) //into the nothingness
+        // next row's first cell.
+        if (blockArrayPointer >= mapRenderer.blockArray.Length || blockArrayPointer < 0 || x == mapRenderer.gridSize - 1 && xMov > 0 || x == 0 && xMov < 0) //into the nothingness
         {
             if (elevated)
             {

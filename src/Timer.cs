@@ -75,7 +75,7 @@ public class Timer : MonoBehaviour
     }
 
     /// <summary>
-    /// Minutes is total minutes, not minutes within the hour; 3725 seconds shows "01:62:05".
+    /// Minutes are the minutes within the hour; 3725 seconds shows "01:02:05".
     /// </summary>
     void CalculateTime()
     {
@@ -89,7 +89,7 @@ public class Timer : MonoBehaviour
             hoursStr = hours.ToString();
         }
 
-        minutes = (int)(GM.key_Data.timer / 60f);
+        minutes = (int)(GM.key_Data.timer / 60f) % 60;
         if (minutes < 10)
         {
             minutesStr = "0" + minutes.ToString();

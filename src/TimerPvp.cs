@@ -84,8 +84,7 @@ public class TimerPvp : MonoBehaviour
     }
 
     /// <summary>
-    /// Minutes is total minutes rather than minutes within the hour, so 3725 seconds shows
-    /// "01:62:05".
+    /// Minutes are the minutes within the hour, so 3725 seconds shows "01:02:05".
     /// </summary>
     void CalculateTime()
     {
@@ -99,7 +98,7 @@ public class TimerPvp : MonoBehaviour
             hoursStr = hours.ToString();
         }
 
-        minutes = (int)(GM.pvp_playersTime[team] / 60f);
+        minutes = (int)(GM.pvp_playersTime[team] / 60f) % 60;
         if (minutes < 10)
         {
             minutesStr = "0" + minutes.ToString();

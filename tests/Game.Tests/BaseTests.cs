@@ -29,6 +29,9 @@ public class BaseTests
         Assert.Equal(sceneOn.hamlet, GM.playingOnScene);
         Assert.Equal(15, GM.key_Data.gems);
         Assert.Equal("15", GemText(upgrades));
+        Assert.False(GM.key_Data.firstTimePlaying);
+        Assert.True(GM.key_Data.storyThresholds.Find(s => s.c == criterium.firstBossDefeated).reached);
+        Assert.False(GM.key_Data.storyThresholds.Find(s => s.c == criterium.firstBossNotDefeated).reached);
         Assert.Empty(Session.errors);
     }
 

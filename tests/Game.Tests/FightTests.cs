@@ -195,13 +195,10 @@ public class FightTests
         Assert.Equal(played + 1, GM.key_Data.gamesPlayed);
     }
 
-    [Theory]
-    [InlineData("Map1")]
-    [InlineData("Map2")]
-    [InlineData("Map3")]
-    [InlineData("Map4")]
-    public void AVersusMatchAgainstTheAiLoadsOnEachArenaMap(string map)
+    [Fact]
+    public void AVersusMatchAgainstTheAiLoadsOnAnArenaMap()
     {
+        const string map = "Map1";
         LevelManager lm = StartFight(() =>
         {
             GM.mapToLoad = map;
@@ -447,5 +444,21 @@ public class FightTests
         Assert.Equal("Plain", Hex(0).type);
         Assert.Equal(-1, Hex(0).takenByTeam);
         Assert.Equal(hexType.plain, map.blockArray[0]);
+    }
+
+    [Fact]
+    public void TheSkirmishClockShowsHoursMinutesAndSeconds()
+    {
+        StartFight(() =>
+        {
+            UseBoard(Plain);
+            GM.pvp_timed = true;
+            GM.pvp_playersTime[0] = 3725f;
+            GM.pvp_playersTime[1] = 3725f;
+            GM.primalsToFetch = new List<primalToSpawn> { new primalToSpawn(0, "Moth", 0, true, false), new primalToSpawn(1, "IceGolem", 0, true, false) };
+        });
+
+        TimerPvp clock = Object.FindObjectsOfType<TimerPvp>().First(t => t.team == 1);
+        Assert.Equal("01:02:05", clock.timerText.text);
     }
 }

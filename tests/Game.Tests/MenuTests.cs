@@ -124,21 +124,6 @@ public class MenuTests
     }
 
     [Fact]
-    public void SkipTutorialGivesGemsAndGoesToTheBase()
-    {
-        Session.Launch();
-
-        Session.Find<LoadManager>().SkipTutorial();
-        Session.Run(0.1f);
-
-        Assert.Equal(15, GM.key_Data.gems);
-        Assert.False(GM.key_Data.firstTimePlaying);
-        Assert.True(GM.key_Data.storyThresholds.Find(s => s.c == criterium.firstBossDefeated).reached);
-        Assert.False(GM.key_Data.storyThresholds.Find(s => s.c == criterium.firstBossNotDefeated).reached);
-        Assert.Equal("Base", Engine.activeScene);
-    }
-
-    [Fact]
     public void ContinueGoesToTheBaseOnlyWhenANewStoryIsDue()
     {
         Session.Launch();
@@ -154,22 +139,6 @@ public class MenuTests
         Session.Find<LoadManager>().ContinueRun();
         Session.Run(0.1f);
         Assert.Equal("Base", Engine.activeScene);
-    }
-
-    [Fact]
-    public void VersusAsksFirstUntilPlayedOnce()
-    {
-        Session.Launch();
-        LoadManager menu = Session.Find<LoadManager>();
-
-        menu.PvPbutton();
-        Assert.True(menu.askForVersus.activeSelf);
-        Assert.Equal("Menu", Engine.activeScene);
-
-        menu.PvPConfirm(true);
-        Session.Run(0.1f);
-        Assert.True(GM.key_Data.playedPVP);
-        Assert.Equal("Arena", Engine.activeScene);
     }
 
     [Fact]

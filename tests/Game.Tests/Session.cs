@@ -38,6 +38,15 @@ public static class Session
     /// <summary>Launches the game on a scene; with a save folder, the save files found there are loaded.</summary>
     public static string Launch(string scene = "Menu", string saveFolder = null)
     {
+        Reset(saveFolder);
+        SceneManager.LoadScene(scene);
+        Run(0.1f);
+        return Application.persistentDataPath;
+    }
+
+    /// <summary>The state of a new launch, before any scene: what the engine does when the game starts.</summary>
+    public static void Reset(string saveFolder = null)
+    {
         Engine.Reset();
         foreach (var field in launchState)
         {
@@ -51,9 +60,6 @@ public static class Session
         errors.Clear();
         Application.persistentDataPath = saveFolder ?? Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
         Scenes.Register();
-        SceneManager.LoadScene(scene);
-        Run(0.1f);
-        return Application.persistentDataPath;
     }
 
     /// <summary>Lets time pass, in frames of 20 ms.</summary>
