@@ -62,12 +62,13 @@ public class FightTests
 
     static MovePrimal Unit(LevelManager lm, int team) => lm.primalsOnBoardList.First(p => p.team == team).primalObj.GetComponent<MovePrimal>();
 
-    /// <summary>Team 0's unit walks (Q) next to the enemy.</summary>
+    /// <summary>Team 0's unit walks (Q) to the free hex next to the enemy nearest to it.</summary>
     static void WalkNextToEnemy(LevelManager lm)
     {
         MapRenderer map = lm.GetComponent<MapRenderer>();
         int enemyHex = Unit(lm, 1).myHex;
-        int dest = Enumerable.Range(0, map.gridSize * map.gridSize).First(h => map.IsAdjacent(h, enemyHex) && Hex(h).type == "Plain");
+        int dest = Enumerable.Range(0, map.gridSize * map.gridSize).Where(h => map.IsAdjacent(h, enemyHex) && Hex(h).type == "Plain")
+            .OrderBy(h => map.CalculateDistanceFromOrigin(Unit(lm, 0).myHex, h)).First();
         Session.Key("<Keyboard>/q");
         ClickHex(dest);
         Session.Run(3f);

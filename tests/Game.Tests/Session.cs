@@ -48,6 +48,8 @@ public static class Session
     public static void Reset(string saveFolder = null)
     {
         Engine.Reset();
+        // The same rolls every time, so each test plays the same game.
+        UnityEngine.Random.InitState(1);
         foreach (var field in launchState)
         {
             field.Key.SetValue(null, field.Value is Array a ? a.Clone() : field.Value);
