@@ -1,7 +1,7 @@
 // Stand-in for the Unity Input System package (UnityEngine.InputSystem): Unity cannot run on
 // these machines and there is no device. An action keeps its bindings; the host presses and
-// releases a control by its binding path (Press/Release), which raises started and performed,
-// then canceled, on every enabled action bound to it.
+// releases a control by its binding path (Press/Release), which raises started, then canceled,
+// on every enabled action bound to it.
 using System;
 using System.Collections.Generic;
 
@@ -9,7 +9,7 @@ namespace UnityEngine.InputSystem
 {
     public enum InputActionType { Value, Button, PassThrough }
 
-    public enum InputActionPhase { Disabled, Waiting, Started, Performed, Canceled }
+    public enum InputActionPhase { Waiting, Started, Canceled }
 
     public class InputAction
     {
@@ -20,7 +20,6 @@ namespace UnityEngine.InputSystem
             public InputAction action;
             public InputActionPhase phase;
             public bool started => phase == InputActionPhase.Started;
-            public bool performed => phase == InputActionPhase.Performed;
             public bool canceled => phase == InputActionPhase.Canceled;
         }
 
@@ -31,7 +30,6 @@ namespace UnityEngine.InputSystem
         bool pressed;
 
         public event Action<CallbackContext> started;
-        public event Action<CallbackContext> performed;
         public event Action<CallbackContext> canceled;
 
         public InputAction(string name = null, InputActionType type = InputActionType.Value)
@@ -51,7 +49,6 @@ namespace UnityEngine.InputSystem
                 if (a.pressed) continue;
                 a.pressed = true;
                 a.started?.Invoke(new CallbackContext { action = a, phase = InputActionPhase.Started });
-                a.performed?.Invoke(new CallbackContext { action = a, phase = InputActionPhase.Performed });
             }
         }
 

@@ -29,17 +29,13 @@ namespace UnityEngine.UI
     {
         public Sprite highlightedSprite;
         public Sprite pressedSprite;
-        public Sprite selectedSprite;
-        public Sprite disabledSprite;
     }
 
     public struct ColorBlock
     {
         public Color normalColor;
         public Color highlightedColor;
-        public Color pressedColor;
         public Color selectedColor;
-        public Color disabledColor;
     }
 
     public class Selectable : UIBehaviour
@@ -61,7 +57,7 @@ namespace UnityEngine.UI
         public class SliderEvent : UnityEvent<float> { }
 
         float valueField;
-        public float minValue;
+        float minValue;
         public float maxValue = 1f;
         public SliderEvent onValueChanged = new SliderEvent();
 

@@ -18,13 +18,10 @@ namespace UnityEngine
         public T GetComponent<T>() => gameObjectValue.GetComponent<T>();
         public Component GetComponent(Type type) => gameObjectValue.GetComponent(type);
         public T[] GetComponents<T>() => gameObjectValue.GetComponents<T>();
-        public bool TryGetComponent<T>(out T component) => gameObjectValue.TryGetComponent(out component);
         public T GetComponentInChildren<T>() => gameObjectValue.GetComponentInChildren<T>();
         public T GetComponentInChildren<T>(bool includeInactive) => gameObjectValue.GetComponentInChildren<T>(includeInactive);
         public T[] GetComponentsInChildren<T>() => gameObjectValue.GetComponentsInChildren<T>();
         public T[] GetComponentsInChildren<T>(bool includeInactive) => gameObjectValue.GetComponentsInChildren<T>(includeInactive);
-        public T GetComponentInParent<T>() => gameObjectValue.GetComponentInParent<T>();
-        public bool CompareTag(string value) => gameObjectValue.tag == value;
     }
 
     public class Behaviour : Component
@@ -45,7 +42,7 @@ namespace UnityEngine
             }
         }
 
-        public bool isActiveAndEnabled => enabledValue && gameObjectValue != null && gameObjectValue.activeInHierarchy;
+        internal bool isActiveAndEnabled => enabledValue && gameObjectValue != null && gameObjectValue.activeInHierarchy;
     }
 
     public class MonoBehaviour : Behaviour

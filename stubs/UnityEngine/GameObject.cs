@@ -71,12 +71,6 @@ namespace UnityEngine
             return result.ToArray();
         }
 
-        public bool TryGetComponent<T>(out T component)
-        {
-            component = GetComponent<T>();
-            return component != null;
-        }
-
         public T GetComponentInChildren<T>() => GetComponentInChildren<T>(false);
 
         public T GetComponentInChildren<T>(bool includeInactive)
@@ -100,18 +94,6 @@ namespace UnityEngine
             result.AddRange(go.GetComponents<T>());
             foreach (Transform child in go.transform) Collect(child.gameObject, includeInactive, result);
         }
-
-        public T GetComponentInParent<T>()
-        {
-            for (Transform t = transform; t != null; t = t.parent)
-            {
-                T found = t.gameObject.GetComponent<T>();
-                if (found != null) return found;
-            }
-            return default;
-        }
-
-        public bool CompareTag(string value) => tag == value;
 
         /// <summary>The active scene object of that name, or a path of names separated by '/'.</summary>
         public static GameObject Find(string name)

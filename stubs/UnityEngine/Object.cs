@@ -19,8 +19,6 @@ namespace UnityEngine
 
         public virtual string name { get => _name; set => _name = value; }
 
-        public int GetInstanceID() => id;
-
         public static bool operator ==(Object a, Object b)
         {
             bool aNull = a is null || a.destroyed;
@@ -186,8 +184,6 @@ namespace UnityEngine
         #endregion
 
         public static void Destroy(Object obj) => Engine.Destroy(obj, 0f);
-        public static void Destroy(Object obj, float t) => Engine.Destroy(obj, t);
-        public static void DestroyImmediate(Object obj) => Engine.DestroyNow(obj);
 
         public static void DontDestroyOnLoad(Object target)
         {

@@ -38,7 +38,6 @@ namespace UnityEngine
         public void SetFloat(string name, float value) => properties[name] = value;
         public void SetColor(string name, Color value) => properties[name] = value;
         public bool HasProperty(string name) => properties.ContainsKey(name);
-        public float GetFloat(string name) => properties.TryGetValue(name, out object v) && v is float f ? f : 0f;
     }
 
     public class Renderer : Component

@@ -20,10 +20,7 @@ namespace UnityEngine
             set => SetParent(value);
         }
 
-        public Transform root => parentValue == null ? this : parentValue.root;
-        public int childCount => children.Count;
-        public Transform GetChild(int index) => children[index];
-        public int GetSiblingIndex() => parentValue == null ? 0 : parentValue.children.IndexOf(this);
+        internal Transform root => parentValue == null ? this : parentValue.root;
 
         public void SetParent(Transform newParent) => SetParent(newParent, true);
 
