@@ -276,7 +276,9 @@ public static partial class Scenes
         {
             GameObject go = Wiring.Make(name, parent);
             OrderbarTokenHandler handler = go.AddComponent<OrderbarTokenHandler>();
+            // The badges start hidden: they show once the code fills them (the token view, a bar slot).
             handler.allTokensObj = Wiring.Make("All", go.transform);
+            handler.allTokensObj.SetActive(false);
             handler.tokenObjs = new GameObject[6];
             handler.tokenObjs2 = new GameObject[6];
             for (int i = 0; i < 6; i++)

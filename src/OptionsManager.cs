@@ -786,8 +786,9 @@ public class OptionsManager : MonoBehaviour
         }
 
         // A story run that is abandoned returns to the base with event 22, or with event 4 for a
-        // first-time player.
+        // first-time player, and the next run is a new story.
         GM.key_Data.baseEventNr = 22;
+        GM.key_Data.initNewStory = true;
         AddAchievement(EAchievements.AbandonRun);
 
         if (GM.key_Data.firstTimePlaying) { GM.key_Data.baseEventNr = 4; }

@@ -1,6 +1,9 @@
+using System;
 using System.Reflection;
 using TMPro;
 using UnityEngine;
+using UnityEngine.Localization.Settings;
+using UnityEngine.UI;
 using Xunit;
 
 /// <summary>The hub, reached from the menu by skipping the tutorial.</summary>
@@ -19,6 +22,14 @@ public class BaseTests
         (T)target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(target);
 
     static string GemText(Upgrades upgrades) => Field<GameObject>(upgrades, "gemsText").GetComponent<TextMeshProUGUI>().text;
+
+    /// <summary>The overcharge screen, whose classes are internal to the game.</summary>
+    static Component OverchargeScreen() => GameObject.Find("Overcharge").GetComponent(typeof(GM).Assembly.GetType("OverchargeManager"));
+
+    /// <summary>A button of the overcharge screen, by its handler.</summary>
+    static void Click(Component screen, string handler, int row) => screen.GetType().GetMethod(handler).Invoke(screen, new object[] { row });
+
+    static bool Reached(criterium c) => GM.key_Data.storyThresholds.Find(s => s.c == c).reached;
 
     [Fact]
     public void SkippingTheTutorialShowsTheBonusGemsInTheHub()
@@ -122,6 +133,137 @@ public class BaseTests
 
         Assert.Equal("Flight", Engine.activeScene);
         Assert.Equal(sceneOn.fly, GM.playingOnScene);
+        Assert.Empty(Session.errors);
+    }
+
+    [Fact]
+    public void OverchargeModifierRaisesTheTotalUpToItsMax()
+    {
+        EnterBase();
+        Component screen = OverchargeScreen();
+        // Row 1 goes up to level 2, and each level is worth 2.
+        object row = Field<Array>(screen, "overcharges").GetValue(1);
+
+        for (int i = 0; i < 3; i++) Click(screen, "AddToChallenge", 1);
+
+        Assert.Equal(2, GM.key_Data.overload[1]);
+        Assert.Equal(4, GM.key_Data.totalOvercharge);
+        Assert.Equal("MAX", Field<TextMeshProUGUI>(row, "amountField").text);
+        Assert.False(Field<Button>(row, "buttonPlus").interactable);
+        Assert.Equal("4", Field<TextMeshProUGUI>(screen, "gaugeValue").text);
+
+        Click(screen, "SubtractFromChallenge", 1);
+
+        Assert.Equal(1, GM.key_Data.overload[1]);
+        Assert.Equal(2, GM.key_Data.totalOvercharge);
+        Assert.Equal("2", Field<TextMeshProUGUI>(row, "amountField").text);
+        Assert.True(Field<Button>(row, "buttonPlus").interactable);
+        Assert.Same(Field<Sprite[]>(screen, "gaugeLevels")[1], Field<Image>(screen, "gauge").sprite);
+        Assert.Empty(Session.errors);
+    }
+
+    [Fact]
+    public void OverchargeResetClearsEveryModifierAndNoneGoesBelowZero()
+    {
+        EnterBase();
+        Component screen = OverchargeScreen();
+        Click(screen, "AddToChallenge", 0);
+        Click(screen, "AddToChallenge", 9);
+
+        screen.GetType().GetMethod("ResetOvercharge").Invoke(screen, null);
+        Click(screen, "SubtractFromChallenge", 0);
+
+        Assert.Equal(new int[13], GM.key_Data.overload);
+        Assert.Equal(0, GM.key_Data.totalOvercharge);
+        Assert.Same(Field<Sprite[]>(screen, "gaugeLevels")[0], Field<Image>(screen, "gauge").sprite);
+        Assert.Empty(Session.errors);
+    }
+
+    [Fact]
+    public void EachPageSellsItsOwnBlockAtItsOwnPrice()
+    {
+        Upgrades upgrades = EnterBase(gemsSaved: 40);
+        upgrades.ClickUpgradesIcon();
+
+        upgrades.ChangeElementTo(2);
+        upgrades.ProposeBuyPrimal(0);
+        upgrades.ConfirmBuy();
+        upgrades.ShowEco();
+        upgrades.ProposeBuyEco(0);
+        upgrades.ConfirmBuy();
+        upgrades.ShowStart();
+        // Run-start upgrades cost double.
+        Assert.Equal("10", Field<GameObject[]>(upgrades, "pricesStart")[0].GetComponent<TextMeshProUGUI>().text);
+        upgrades.ProposeBuyStart(0);
+        upgrades.ConfirmBuy();
+
+        Assert.True(GM.key_Data.upgrades[26]);
+        Assert.True(GM.key_Data.upgrades[65]);
+        Assert.True(GM.key_Data.upgrades[78]);
+        Assert.False(GM.key_Data.upgrades[0]);
+        Assert.Equal(55 - 5 - 5 - 10, GM.key_Data.gems);
+        Assert.Empty(Session.errors);
+    }
+
+    [Fact]
+    public void CapstoneIsOfferedOnlyOnceTheSecondOfEveryRowIsBought()
+    {
+        Upgrades upgrades = EnterBase(gemsSaved: 40);
+        foreach (int bought in new[] { 0, 1, 4, 5, 8 }) GM.key_Data.upgrades[bought] = true;
+        upgrades.ClickUpgradesIcon();
+
+        upgrades.ProposeBuyPrimal(12);
+        Assert.False(Field<GameObject>(upgrades, "HoverPanel").activeSelf);
+        upgrades.ProposeBuyPrimal(9);
+        upgrades.ConfirmBuy();
+        upgrades.ProposeBuyPrimal(12);
+        upgrades.ConfirmBuy();
+
+        Assert.True(GM.key_Data.upgrades[12]);
+        Assert.Equal(55 - 10 - 20, GM.key_Data.gems);
+        Assert.Empty(Session.errors);
+    }
+
+    [Fact]
+    public void BoughtHeroCanThenBeChosenWithItsStory()
+    {
+        Upgrades upgrades = EnterBase(gemsSaved: 40);
+        upgrades.ClickUpgradesIcon();
+        upgrades.ShowHeroes();
+
+        upgrades.ClickHero(1);
+        upgrades.ConfirmBuy();
+
+        Assert.True(GM.key_Data.heroesUnlocked[1]);
+        Assert.Equal(55 - 20, GM.key_Data.gems);
+        Assert.Contains(EAchievements.UnlockIniko, GM.key_Data.achievementsGot);
+        Assert.Equal(0, GM.key_Data.heroChosen);
+
+        upgrades.ClickHero(1);
+
+        Assert.Equal(1, GM.key_Data.heroChosen);
+        Assert.Same(upgrades.heroSpritesH[1], upgrades.heroImages[1].sprite);
+        Assert.True(Reached(criterium.generalIniko));
+        Assert.False(Reached(criterium.notIniko));
+        Assert.False(Reached(criterium.generalSabine));
+        Assert.True(Reached(criterium.notSabine));
+        Assert.Empty(Session.errors);
+    }
+
+    [Fact]
+    public void ChangingTheLanguageInTheHubRewritesTheQuests()
+    {
+        LocalizationSettings.StringDatabase.GetOrAddTable("en", "BasicWords_Table").AddEntry("quest0", "Win a run");
+        LocalizationSettings.StringDatabase.GetOrAddTable("fr", "BasicWords_Table").AddEntry("quest0", "Gagner une partie");
+        EnterBase();
+        TextMeshProUGUI quest = Field<TextMeshProUGUI[]>(Session.Find<QuestManager>(), "questTexts")[0];
+        Assert.Equal("Win a run", quest.text);
+
+        Session.Key("<Keyboard>/escape");
+        OptionsManager.instance.ChangeLocale(1);
+        Session.Run(0.1f);
+
+        Assert.Equal("Gagner une partie", quest.text);
         Assert.Empty(Session.errors);
     }
 }

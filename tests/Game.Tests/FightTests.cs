@@ -13,7 +13,7 @@ using Xunit;
 public class FightTests
 {
     /// <summary>A fresh game whose next scene is the battle, set up by setup before it loads.</summary>
-    static LevelManager StartFight(System.Action setup = null)
+    internal static LevelManager StartFight(System.Action setup = null)
     {
         Session.Launch();
         setup?.Invoke();
@@ -23,21 +23,21 @@ public class FightTests
     }
 
     /// <summary>A small painted skirmish board (4x4, one digit a hex) to fight on.</summary>
-    static void UseBoard(string hexes)
+    internal static void UseBoard(string hexes, string biome = "desert")
     {
-        GM.pvpMaps.Add(new mapParameter("Duel", "desert", true, hexes, 1, 4, 1, 15));
+        GM.pvpMaps.Add(new mapParameter("Duel", biome, true, hexes, 1, 4, 1, 15));
         GM.mapToLoadArena = GM.pvpMaps.Count - 1;
         GM.mapToLoad = "arena";
     }
 
-    const string Plain = "1111111111111111";
+    internal const string Plain = "1111111111111111";
 
     /// <summary>A versus match on a small board: team 0 Moth (acts first) against team 1 IceGolem.</summary>
-    static LevelManager StartDuel(bool ai = false, int enemyHealth = 0, string board = Plain, int health = 0)
+    internal static LevelManager StartDuel(bool ai = false, int enemyHealth = 0, string board = Plain, int health = 0, string biome = "desert")
     {
         LevelManager lm = StartFight(() =>
         {
-            UseBoard(board);
+            UseBoard(board, biome);
             GM.key_Data.aiPlaying = ai;
             GM.primalsToFetch = new List<primalToSpawn> { new primalToSpawn(0, "Moth", health, health == 0, false), new primalToSpawn(1, "IceGolem", enemyHealth, enemyHealth == 0, false) };
         });
@@ -49,10 +49,10 @@ public class FightTests
         return lm;
     }
 
-    static hexScript Hex(int id) => Object.FindObjectsOfType<hexScript>().First(h => h.hexId == id);
+    internal static hexScript Hex(int id) => Object.FindObjectsOfType<hexScript>().First(h => h.hexId == id);
 
     /// <summary>The pointer enters the tile and clicks its button.</summary>
-    static void ClickHex(int id)
+    internal static void ClickHex(int id)
     {
         hexScript hex = Hex(id);
         hex.HoverStart();
@@ -60,10 +60,10 @@ public class FightTests
         hex.HoverEnd(false);
     }
 
-    static MovePrimal Unit(LevelManager lm, int team) => lm.primalsOnBoardList.First(p => p.team == team).primalObj.GetComponent<MovePrimal>();
+    internal static MovePrimal Unit(LevelManager lm, int team) => lm.primalsOnBoardList.First(p => p.team == team).primalObj.GetComponent<MovePrimal>();
 
     /// <summary>Team 0's unit walks (Q) to the free hex next to the enemy nearest to it.</summary>
-    static void WalkNextToEnemy(LevelManager lm)
+    internal static void WalkNextToEnemy(LevelManager lm)
     {
         MapRenderer map = lm.GetComponent<MapRenderer>();
         int enemyHex = Unit(lm, 1).myHex;
@@ -220,7 +220,10 @@ public class FightTests
     /// A story fight as Flight leaves it: the enemies first (placed by the AI), then the team,
     /// which the player places; map null is the small board.
     /// </summary>
-    static LevelManager StartStoryFight(string map, params primalToSpawn[] enemies)
+    internal static LevelManager StartStoryFight(string map, params primalToSpawn[] enemies) => StartStoryFight(map, null, enemies);
+
+    /// <summary>A story fight with the run's state (upgrades, boons, overcharge...) set by setup.</summary>
+    internal static LevelManager StartStoryFight(string map, System.Action setup, params primalToSpawn[] enemies)
     {
         LevelManager lm = StartFight(() =>
         {
@@ -233,6 +236,7 @@ public class FightTests
             if (map == null) UseBoard(Plain); else GM.mapToLoad = map;
             GM.primalsToFetch = new List<primalToSpawn>(enemies);
             GM.primalsToFetch.AddRange(GM.key_Data.team);
+            setup?.Invoke();
         });
         ClickHex(lm.GetComponent<MapRenderer>().spawnHexes0[0]);
         Session.Run(2f);
@@ -461,5 +465,327 @@ public class FightTests
 
         TimerPvp clock = Object.FindObjectsOfType<TimerPvp>().First(t => t.team == 1);
         Assert.Equal("01:02:05", clock.timerText.text);
+    }
+
+    /// <summary>Team 0's next hit (punch, E) carries these tokens: fire, taunt, stun, speed, weaken, block.</summary>
+    internal static void PunchWithTokens(LevelManager lm, params int[] tokens)
+    {
+        GM.key_Data.seenToken = true;
+        WalkNextToEnemy(lm);
+        Unit(lm, 0).abilityAttack1.tokens = tokens;
+        Session.Key("<Keyboard>/e");
+        ClickHex(Unit(lm, 1).myHex);
+    }
+
+    internal static primalOnBoard OnBoard(LevelManager lm, int team) => lm.primalsOnBoardList.First(p => p.team == team);
+
+    [Fact]
+    public void AStoryFightAppliesTheRunsUpgradesBoonsAndOvercharge()
+    {
+        LevelManager lm = StartStoryFight(null, () =>
+        {
+            GM.key_Data.upgrades[2 * 13 + 3] = true;
+            GM.key_Data.buffs = new List<buff> { buff.fireBoon1 };
+            GM.key_Data.overload[0] = 1;
+        }, new primalToSpawn(1, "IceGolem", 60, true, false));
+        ability punch = Unit(lm, 0).abilityAttack1, enemyPunch = Unit(lm, 1).abilityAttack1;
+
+        Assert.Equal((4, 8), (punch.e_damage, punch.e_damageMax));
+        Assert.Equal((4, 8), (enemyPunch.e_damage, enemyPunch.e_damageMax));
+        Assert.Equal(2, lm.player0Mana[0]);
+        Assert.False(lm.GetComponent<BuffsManager>().manaSeals[0].activeSelf);
+        Assert.Empty(Session.errors);
+    }
+
+    [Fact]
+    public void FireBurnsTheUnitAtTheStartOfItsTurn()
+    {
+        LevelManager lm = StartDuel();
+        MovePrimal golem = Unit(lm, 1);
+
+        PunchWithTokens(lm, 1, 0, 0, 0, 0, 0);
+        Session.Run(0.5f);
+        int punched = golem.currenthp;
+        Assert.Equal(1, OnBoard(lm, 1).tokens[0]);
+        Session.Run(3f);
+
+        Assert.Equal(punched - 5, golem.currenthp);
+        Assert.Equal(0, OnBoard(lm, 1).tokens[0]);
+        Assert.Equal(1, lm.listPointer);
+        Assert.Empty(Session.errors);
+    }
+
+    [Fact]
+    public void AltShowsAndHidesTheUnitsTokens()
+    {
+        LevelManager lm = StartDuel();
+        GameObject badges = Unit(lm, 0).tokenHandler.allTokensObj;
+        Assert.False(badges.activeSelf);
+
+        Session.Key("<Keyboard>/alt");
+        Assert.True(badges.activeSelf);
+        Assert.True(GM.key_Data.tokensOn);
+        Session.Key("<Keyboard>/alt");
+        Assert.False(badges.activeSelf);
+        Assert.False(GM.key_Data.tokensOn);
+    }
+
+    [Fact]
+    public void SpeedKeysSetTheStoryGameSpeed()
+    {
+        LevelManager lm = StartStoryFight(null, new primalToSpawn(1, "IceGolem", 60, true, false));
+
+        Session.Key("<Keyboard>/3");
+        Assert.Equal(3f, GM.gameSpeed);
+        Assert.Equal(3f, lm.barScr.myAnimator.speed);
+        Session.Key("<Keyboard>/1");
+        Assert.Equal(1f, GM.gameSpeed);
+    }
+
+    [Fact]
+    public void TheStoryClockRunningOutLosesTheFight()
+    {
+        LevelManager lm = StartStoryFight(null, () =>
+        {
+            GM.key_Data.overload[12] = 1;
+            GM.key_Data.timer = 2f;
+        }, new primalToSpawn(1, "IceGolem", 60, true, false));
+        Assert.True(lm.timer.activeSelf);
+
+        Session.Run(8f);
+
+        Assert.Equal(0f, GM.key_Data.timer);
+        Assert.Equal("00:00:00", lm.timer.GetComponent<Timer>().timerText.text);
+        Assert.True(lm.StoryEndPanelInside2.activeSelf);
+        Assert.True(GM.key_Data.initNewStory);
+        Assert.Empty(Session.errors);
+    }
+
+    /// <summary>The four middle hexes of the small board, and the board with a lake on them.</summary>
+    static readonly int[] Middle = { 5, 6, 9, 10 };
+    const string LakeBoard = "1111133113311111";
+
+    [Fact]
+    public void AnIceBoardFreezesItsLakeAtTheStart()
+    {
+        LevelManager lm = StartDuel(board: LakeBoard, biome: "ice");
+        MapRenderer map = lm.GetComponent<MapRenderer>();
+
+        Assert.All(Middle, h => Assert.Equal((true, "Plain", hexType.plain), (Hex(h).isIce, Hex(h).type, map.blockArray[h])));
+        Assert.False(Hex(0).isIce);
+        Assert.Empty(Session.errors);
+    }
+
+    [Fact]
+    public void AFreezingSpellTurnsTheWholeLakeToIce()
+    {
+        LevelManager lm = StartDuel(board: LakeBoard);
+        MapRenderer map = lm.GetComponent<MapRenderer>();
+        MovePrimal moth = Unit(lm, 0);
+        int near = Enumerable.Range(0, 16).First(h => Hex(h).type == "Plain" && map.IsAdjacent(h, moth.myHex));
+        Session.Key("<Keyboard>/q");
+        ClickHex(near);
+        Session.Run(3f);
+        ability spell = moth.abilityAttack2;
+        spell.e_spellType = new SpellTypeIDField { value = "FreezeLake" };
+        spell.t_type = new HexTypeIDField { value = "Water" };
+        spell.e_damage = spell.e_damageMax = 0;
+        int target = Middle.OrderBy(h => map.CalculateDistanceFromOrigin(moth.myHex, h)).First();
+
+        Session.Key("<Keyboard>/r");
+        ClickHex(target);
+        Session.Run(3f);
+
+        Assert.All(Middle, h => Assert.Equal((true, "Plain", hexType.plain), (Hex(h).isIce, Hex(h).type, map.blockArray[h])));
+        Assert.Equal(1, lm.listPointer);
+        Assert.Empty(Session.errors);
+    }
+
+    [Fact]
+    public void AWalkThatBreaksTheGroundDrainsTheLakeItOpens()
+    {
+        LevelManager lm = StartDuel(board: LakeBoard);
+        MapRenderer map = lm.GetComponent<MapRenderer>();
+        MovePrimal moth = Unit(lm, 0);
+        int start = moth.myHex;
+        Assert.Contains(Middle, h => map.IsAdjacent(start, h));
+        moth.abilityMove1.e_hexInteraction = "destroy";
+
+        Session.Key("<Keyboard>/q");
+        ClickHex(Enumerable.Range(0, 16).First(h => Hex(h).type == "Plain" && map.IsAdjacent(h, start)));
+        Session.Run(3f);
+
+        Assert.Equal("Empty", Hex(start).type);
+        Assert.All(Middle, h => Assert.Equal((hexType.empty, "Empty"), (map.blockArray[h], Hex(h).type)));
+        Assert.Equal("attackAction", GM.gamestate);
+        Assert.Empty(Session.errors);
+    }
+
+    static string Portrait(orderbarManagement bar, int slot) =>
+        bar.barElems[slot].transform.Cast<Transform>().First(t => t.tag == "bar_portrait").GetComponent<SpriteRenderer>().sprite?.name;
+
+    [Fact]
+    public void TheTurnOrderBarShowsWhoActsNextAndMovesOn()
+    {
+        LevelManager lm = StartDuel();
+        orderbarManagement bar = lm.barScr;
+        Assert.Equal(new[] { "Moth", "IceGolem", "empty", "Moth" }, bar.listOfContents.Take(4).Select(c => c.primalName));
+        Assert.Equal("orderbar_portrait_Moth", Portrait(bar, 0));
+        Assert.Null(Portrait(bar, 2));
+
+        Session.Key("<Keyboard>/space");
+        Session.Run(2f);
+
+        Assert.Equal(new[] { "IceGolem", "empty", "Moth" }, bar.listOfContents.Take(3).Select(c => c.primalName));
+        Assert.Equal("orderbar_portrait_IceGolem", Portrait(bar, 0));
+        TMPro.TextMeshProUGUI round = bar.barElems[1].GetComponentsInChildren<TMPro.TextMeshProUGUI>().First(t => t.tag == "bar_roundnum");
+        Assert.Equal((GM.roundNum + 1).ToString(), round.text);
+        Assert.False(GM.takingScreenShot);
+    }
+
+    [Fact]
+    public void ATokenOnAUnitShowsAsABadgeOnItsBarSlot()
+    {
+        LevelManager lm = StartDuel();
+
+        PunchWithTokens(lm, 0, 0, 0, 0, -1, 0);
+        Session.Run(3f);
+
+        OrderbarTokenHandler slot = lm.barScr.tokenHandlers[0];
+        Assert.Equal("IceGolem", lm.barScr.listOfContents[0].primalName);
+        Assert.True(slot.allTokensObj.activeSelf);
+        Assert.True(slot.tokenObjs[0].activeSelf);
+        Assert.Equal(slot.tokenSprs[7], slot.tokenObjs[0].GetComponent<SpriteRenderer>().sprite);
+        Assert.False(slot.tokenObjs[1].activeSelf);
+    }
+
+    [Fact]
+    public void HoveringAnAbilityShowsTheActingUnitsValues()
+    {
+        LevelManager lm = StartDuel();
+        TextManager texts = lm.GetComponent<TextManager>();
+
+        texts.ShowAbility(2);
+        Assert.True(texts.Popup[0].activeSelf);
+        Assert.StartsWith("3-6", texts.TextObj[0].GetComponent<TMPro.TextMeshProUGUI>().text);
+        texts.HideAbility();
+        Assert.False(texts.Popup[0].activeSelf);
+
+        Session.Key("<Keyboard>/space");
+        Session.Run(2f);
+        texts.ShowAbility(7);
+        Assert.True(texts.Popup[1].activeSelf);
+        Assert.StartsWith("5-9", texts.TextObj[1].GetComponent<TMPro.TextMeshProUGUI>().text);
+        Assert.Empty(Session.errors);
+    }
+
+    static TMPro.TextMeshProUGUI Label(int hex) => Hex(hex).textObj.GetComponent<TMPro.TextMeshProUGUI>();
+
+    [Fact]
+    public void TheAiOverlaysLabelTheHexesAndStopShowingClearsThem()
+    {
+        LevelManager lm = StartDuel(ai: true);
+        MovePrimal golem = Unit(lm, 1);
+        int start = golem.myHex;
+        Session.Key("<Keyboard>/space");
+        Session.Run(6f);
+        AI ai = lm.GetComponent<AI>();
+        MapRenderer map = lm.GetComponent<MapRenderer>();
+
+        ai.ShowMov();
+        int[] labelled = Enumerable.Range(0, 16).Where(h => Label(h).text == "Mov").ToArray();
+        Assert.Contains(start, labelled);
+        Assert.All(labelled, h => Assert.InRange(map.CalculateDistanceFromOrigin(start, h), 0, golem.abilityMove1.t_range));
+        Assert.All(labelled, h => Assert.Equal(1f, Label(h).color.a));
+        ai.ShowDmg();
+        Assert.All(Enumerable.Range(0, 16), h => Assert.True(int.Parse(Label(h).text) >= 0));
+        ai.StopShow();
+
+        Assert.False(GM.showHexNumbers);
+        Assert.All(Enumerable.Range(0, 16), h => Assert.Equal((h.ToString(), 0f), (Label(h).text, Label(h).color.a)));
+        Assert.Empty(Session.errors);
+    }
+
+    /// <summary>The hex a push from one hex sends the unit on the next to (the way on), or -1 off the board.</summary>
+    internal static int Beyond(int from, int target)
+    {
+        Vector3 to = 2 * Hex(target).transform.position - Hex(from).transform.position;
+        hexScript hex = Object.FindObjectsOfType<hexScript>().FirstOrDefault(h => (h.transform.position - to).magnitude < 1f);
+        return hex == null ? -1 : hex.hexId;
+    }
+
+    /// <summary>Team 0 walks next to the enemy on a hex from which a push sends it onto a hex the test wants, then punches with a push.</summary>
+    internal static void PushEnemy(LevelManager lm, System.Func<int, bool> onto)
+    {
+        MapRenderer map = lm.GetComponent<MapRenderer>();
+        MovePrimal moth = Unit(lm, 0), golem = Unit(lm, 1);
+        int dest = Enumerable.Range(0, map.gridSize * map.gridSize).First(h => map.IsAdjacent(h, golem.myHex) && Hex(h).type == "Plain"
+            && map.CalculateDistanceFromOrigin(moth.myHex, h) <= moth.abilityMove1.t_range && onto(Beyond(h, golem.myHex)));
+        Session.Key("<Keyboard>/q");
+        ClickHex(dest);
+        Session.Run(3f);
+        moth.abilityAttack1.e_isPush = true;
+        Session.Key("<Keyboard>/e");
+        ClickHex(golem.myHex);
+        Session.Run(4f);
+    }
+
+    [Fact]
+    public void APushSlidesTheEnemyOneHexAway()
+    {
+        LevelManager lm = StartDuel();
+        MovePrimal golem = Unit(lm, 1);
+        // The enemy first walks off its corner, so there is ground beyond it.
+        Session.Key("<Keyboard>/space");
+        Session.Run(2f);
+        int inside = Middle.First(h => Hex(h).type == "Plain" && lm.GetComponent<MapRenderer>().CalculateDistanceFromOrigin(golem.myHex, h) <= golem.abilityMove1.t_range);
+        Session.Key("<Keyboard>/q");
+        ClickHex(inside);
+        Session.Run(3f);
+        Session.Key("<Keyboard>/space");
+        Session.Run(2f);
+
+        PushEnemy(lm, beyond => beyond >= 0 && Hex(beyond).type == "Plain");
+
+        Assert.NotEqual(inside, golem.myHex);
+        Assert.Equal(Beyond(Unit(lm, 0).myHex, inside), golem.myHex);
+        Assert.Equal("Taken", Hex(golem.myHex).type);
+        Assert.Equal("Plain", Hex(inside).type);
+        Assert.Contains(lm.primalsOnBoardList, p => p.team == 1);
+        Assert.Equal(0, GM.numberOfPrimalsCalculating2);
+        Assert.Empty(Session.errors);
+    }
+
+    /// <summary>The first fight of the tutorial path on a first play, before the team is placed.</summary>
+    internal static LevelManager StartTutorialFight() => StartFight(() =>
+    {
+        GM.playingStory = true;
+        GM.key_Data.aiPlaying = true;
+        GM.key_Data.pathName = "tutorial";
+        GM.key_Data.fightNumber = 0;
+        GM.key_Data.lastEncounter = mapEncounter.combat;
+        GM.key_Data.team = new List<primalToSpawn> { new primalToSpawn(0, "Moth", 20, true, false) };
+        UseBoard(Plain);
+        GM.primalsToFetch = new List<primalToSpawn> { new primalToSpawn(1, "IceGolem", 60, true, false) };
+        GM.primalsToFetch.AddRange(GM.key_Data.team);
+    });
+
+    [Fact]
+    public void TheFirstTutorialFightLeadsThroughItsSteps()
+    {
+        LevelManager lm = StartTutorialFight();
+        Assert.True(GM.key_Data.firstTimePlaying);
+        Assert.True(lm.tutorials[0].activeSelf);
+
+        lm.TutorialOk(0);
+        Assert.True(lm.tutorials[1].activeSelf);
+        lm.TutorialOk(1);
+        Assert.True(lm.tutorials[2].activeSelf);
+        ClickHex(lm.GetComponent<MapRenderer>().spawnHexes0[0]);
+        Session.Run(2f);
+
+        Assert.False(lm.tutorials[2].activeSelf);
+        Assert.True(lm.tutorials[3].activeSelf);
+        Assert.Empty(Session.errors);
     }
 }

@@ -1,6 +1,10 @@
+using System;
+using System.IO;
 using System.Linq;
 using TMPro;
 using UnityEngine;
+using UnityEngine.InputSystem;
+using UnityEngine.UI;
 using Xunit;
 
 /// <summary>The island map of a story run, played from the menu as a player would.</summary>
@@ -12,6 +16,23 @@ public class FlightTests
         Session.Launch();
         GM.key_Data.firstTimePlaying = !returningPlayer;
         Session.Find<LoadManager>().StartPrologue();
+        Session.Run(1.2f);
+        SkipDialog();
+        return Session.Find<FlightManager>();
+    }
+
+    /// <summary>Menu → hub, by skipping the tutorial; what the hub sells is set before the run.</summary>
+    static void EnterHub()
+    {
+        Session.Launch();
+        Session.Find<LoadManager>().SkipTutorial();
+        Session.Run(0.1f);
+    }
+
+    /// <summary>Hub → the next run, with the opening fly chat read through.</summary>
+    static FlightManager StartRunFromHub()
+    {
+        Session.Find<EventManager>().StartRun();
         Session.Run(1.2f);
         SkipDialog();
         return Session.Find<FlightManager>();
@@ -280,6 +301,170 @@ public class FlightTests
         Assert.False(equipment.equipmentOpen);
         Assert.Equal(1, GM.key_Data.pathProgression);
         Assert.True(GM.showingDialog);
+        Assert.Empty(Session.errors);
+    }
+
+    [Fact]
+    public void RerollIsFreeOnceWithTheUpgradeThenCostsADoublingPrice()
+    {
+        FlightManager flight = EnterPrologue();
+        GM.key_Data.upgrades[77] = true;
+        GM.key_Data.cash = 80;
+        Travel(flight, 0);
+        PrimalInfo recruits = Session.Find<PrimalInfo>();
+
+        recruits.TriggerReroll();
+        Assert.Equal(80, GM.key_Data.cash);
+        recruits.TriggerReroll();
+        recruits.TriggerReroll();
+        // The next one would cost 100, more than is left.
+        recruits.TriggerReroll();
+
+        Assert.Equal(80 - 25 - 50, GM.key_Data.cash);
+        Assert.Equal(75, GM.key_Data.goldSpentRerollTotal);
+        Assert.Equal("100", recruits.numberOfRerollsText2.text);
+        Assert.Equal("5", recruits.cashText.text);
+        Assert.Equal("5", flight.BankTextObjs[0].GetComponent<TextMeshProUGUI>().text);
+        // The last offer rolled is the one shown.
+        Assert.True(recruits.primalInfoPanels.First(p => p.name == flight.primalsToChoose[1]).obj.activeSelf);
+        Assert.Empty(Session.errors);
+    }
+
+    [Fact]
+    public void StartBoonsAreShownOnceTheChatIsReadAndRmbShowsTheirDetails()
+    {
+        EnterHub();
+        GM.key_Data.upgrades[82] = true;
+        StartRunFromHub();
+        Session.Run(0.6f);
+        BoonsStart boons = Session.Find<BoonsStart>();
+        buff boon = Assert.Single(GM.key_Data.buffs);
+
+        Assert.True(boons.iAmOpen);
+        Assert.True(boons.eventPanel.activeSelf);
+        Assert.Same(boons.buffIconsSpr[Array.IndexOf(boons.buffIcons, boon)], boons.buffIconsGo[0].GetComponent<Image>().sprite);
+        // A tier I boon: one star lit, the other slots empty.
+        Assert.Same(boons.buffStarsSpr[1], boons.buffStarsGo[0].GetComponent<Image>().sprite);
+        Assert.Equal(0f, boons.buffIconsGo[1].GetComponent<Image>().color.a);
+
+        boons.ChangeHover(8);
+        InputAction.Press("<Mouse>/rightButton");
+        Session.Run(0.02f);
+        PrimalInfo info = boons.primalInfoCanvas.GetComponent<PrimalInfo>();
+        Assert.True(boons.primalInfoCanvas.activeSelf);
+        Assert.True(info.buffInfoPanels[Array.IndexOf(info.buffsInOrder, boon)].activeSelf);
+        InputAction.Release("<Mouse>/rightButton");
+        Session.Run(0.02f);
+        Assert.False(boons.primalInfoCanvas.activeSelf);
+
+        Session.Key("<Keyboard>/escape");
+        Assert.False(boons.iAmOpen);
+        Assert.False(boons.eventPanelMainObj.activeSelf);
+        Assert.Equal(-1, OptionsManager.instance.layerOn);
+        Assert.Empty(Session.errors);
+    }
+
+    [Fact]
+    public void TwoStartBoonsAreNeverTheSame()
+    {
+        EnterHub();
+        GM.key_Data.upgrades[83] = true;
+
+        StartRunFromHub();
+
+        Assert.Equal(2, GM.key_Data.buffs.Count);
+        Assert.NotEqual(GM.key_Data.buffs[0], GM.key_Data.buffs[1]);
+        Assert.Empty(Session.errors);
+    }
+
+    [Theory]
+    [InlineData(0, 150)]
+    [InlineData(1, 0)]
+    public void RunStartsWithTheBestStartCashUnlessOvercharged(int overload, int cash)
+    {
+        EnterHub();
+        GM.key_Data.upgrades[79] = GM.key_Data.upgrades[80] = true;
+        GM.key_Data.overload[9] = overload;
+
+        FlightManager flight = StartRunFromHub();
+
+        Assert.Equal(cash, GM.key_Data.cash);
+        Assert.Equal(cash.ToString(), flight.BankTextObjs[0].GetComponent<TextMeshProUGUI>().text);
+        Assert.Empty(Session.errors);
+    }
+
+    [Fact]
+    public void GemsValvePaysGemsNotCash()
+    {
+        FlightManager flight = EnterPrologue(returningPlayer: true);
+        Travel(flight, 3);
+        Session.Find<PrimalInfo>().ChoosePrimal(0);
+        Session.Run(6f);
+        // The second row: gold, combat, gems.
+        Travel(flight, 2);
+        Session.Run(1f);
+        CurrencyValve valve = Session.Find<CurrencyValve>();
+
+        valve.Spin();
+        Session.Run(3.5f);
+        int shown = int.Parse(valve.textNow.text);
+        valve.ClaimReward();
+        Session.Run(1.1f);
+
+        Assert.InRange(shown, 3, 6);
+        Assert.Equal(shown, GM.key_Data.gems);
+        Assert.Equal(0, GM.key_Data.cash);
+        Assert.Equal(shown.ToString(), flight.BankTextObjs[1].GetComponent<TextMeshProUGUI>().text);
+        Assert.Equal(2, GM.key_Data.pathProgression);
+        Assert.Empty(Session.errors);
+    }
+
+    [Fact]
+    public void AbandoningTheRunReturnsToTheHubAndTheNextRunIsNew()
+    {
+        EnterHub();
+        StartRunFromHub();
+        GM.key_Data.cash = 77;
+
+        Session.Key("<Keyboard>/escape");
+        Assert.Equal(0, OptionsManager.instance.layerOn);
+        OptionsManager.instance.AbandonRun();
+        Session.Run(0.1f);
+
+        Assert.Equal("Base", Engine.activeScene);
+        Assert.Equal(22, GM.key_Data.baseEventNr);
+        Assert.Contains(EAchievements.AbandonRun, GM.key_Data.achievementsGot);
+        Assert.Equal(-1, OptionsManager.instance.layerOn);
+
+        Session.Find<EventManager>().StartRun();
+        Session.Run(0.1f);
+        Assert.Equal(0, GM.key_Data.pathProgression);
+        Assert.NotEqual(77, GM.key_Data.cash);
+        Assert.Empty(Session.errors);
+    }
+
+    [Fact]
+    public void QuittingDuringATradeEndsTheTradeAndSavesIt()
+    {
+        FlightManager flight = EnterPrologue(returningPlayer: true);
+        GM.key_Data.cash = 100;
+        Travel(flight, 1);
+        Session.Run(2f);
+        SkipDialog();
+        PrimalInfo merchant = Session.Find<PrimalInfo>();
+        merchant.ChoosePrimal(1);
+
+        Session.Key("<Keyboard>/escape");
+        OptionsManager.instance.QuitGame();
+        bool quit = Application.quitRequested;
+        Application.quitRequested = false;
+
+        Assert.True(quit);
+        Assert.Equal(1, GM.key_Data.pathProgression);
+        Assert.False(merchant.gameObject.activeSelf);
+        string saved = File.ReadAllText(Path.Combine(Application.persistentDataPath, "saved-data.json"));
+        Assert.Contains("\"pathProgression\":1", saved);
+        Assert.Contains("\"cash\":" + GM.key_Data.cash, saved);
         Assert.Empty(Session.errors);
     }
 }

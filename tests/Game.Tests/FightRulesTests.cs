@@ -1,0 +1,137 @@
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+using static FightTests;
+
+/// <summary>
+/// The rules the battle's jobs rest on: tokens at the turn's start and on hits, pushes, the run's
+/// modifiers and the clock only in story fights, and the tutorial's order.
+/// </summary>
+public class FightRulesTests
+{
+    [Fact]
+    public void AStunnedUnitLosesItsTurn()
+    {
+        LevelManager lm = StartDuel();
+        MovePrimal golem = Unit(lm, 1);
+        int golemHex = golem.myHex;
+
+        PunchWithTokens(lm, 0, 0, -1, 0, 0, 0);
+        Session.Run(0.5f);
+        Assert.Equal(-1, OnBoard(lm, 1).tokens[2]);
+        Session.Run(3f);
+
+        Assert.Equal(0, lm.listPointer);
+        Assert.Equal(1, OnBoard(lm, 1).tokens[2]);
+        Assert.Equal(golemHex, golem.myHex);
+        Assert.Equal("moveAction", GM.gamestate);
+        Assert.Empty(Session.errors);
+    }
+
+    [Fact]
+    public void FireThatBurnsTheLastEnemyEndsTheMatch()
+    {
+        LevelManager lm = StartDuel(enemyHealth: 7);
+
+        PunchWithTokens(lm, 1, 0, 0, 0, 0, 0);
+        Session.Run(5f);
+
+        Assert.DoesNotContain(lm.primalsOnBoardList, p => p.team == 1);
+        Assert.True(lm.matchEnding);
+        Assert.True(lm.endPanelInside[0].activeSelf);
+        Assert.False(GM.diedToFire);
+        Assert.Empty(Session.errors);
+    }
+
+    [Fact]
+    public void AnEmpoweredUnitsNextHitDealsItsGreatestDamageAndUsesTheTokenUp()
+    {
+        LevelManager lm = StartDuel();
+        MovePrimal moth = Unit(lm, 0), golem = Unit(lm, 1);
+        PunchWithTokens(lm, 0, 0, 0, 0, 1, 0);
+        Session.Run(3f);
+
+        Session.Key("<Keyboard>/e");
+        ClickHex(moth.myHex);
+        Session.Run(3f);
+
+        Assert.Equal(moth.maxhp - golem.abilityAttack1.e_damageMax, moth.currenthp);
+        Assert.Equal(0, OnBoard(lm, 1).tokens[4]);
+        Assert.Empty(Session.errors);
+    }
+
+    [Theory]
+    [InlineData(Plain, false)]
+    [InlineData("3333311331133333", true)] // the middle is an island in a lake
+    public void APushIntoWaterOrOffTheBoardKills(string board, bool intoWater)
+    {
+        LevelManager lm = StartDuel(board: board);
+
+        PushEnemy(lm, beyond => intoWater ? beyond >= 0 && Hex(beyond).type == "Water" : beyond < 0);
+
+        Assert.DoesNotContain(lm.primalsOnBoardList, p => p.team == 1);
+        Assert.True(lm.matchEnding);
+        Assert.Equal(0, GM.numberOfPrimalsCalculating2);
+        Assert.Empty(Session.errors);
+    }
+
+    [Fact]
+    public void AVersusMatchLeavesTheRunsUpgradesOut()
+    {
+        LevelManager lm = StartFight(() =>
+        {
+            UseBoard(Plain);
+            GM.key_Data.upgrades[2 * 13 + 3] = true;
+            GM.primalsToFetch = new List<primalToSpawn> { new primalToSpawn(0, "Moth", 0, true, false), new primalToSpawn(1, "IceGolem", 0, true, false) };
+        });
+        ClickHex(lm.GetComponent<MapRenderer>().spawnHexes0[0]);
+        Session.Run(1f);
+        ClickHex(lm.GetComponent<MapRenderer>().spawnHexes1[0]);
+        Session.Run(2f);
+
+        ability punch = Unit(lm, 0).abilityAttack1;
+        Assert.Equal((3, 6), (punch.e_damage, punch.e_damageMax));
+    }
+
+    [Fact]
+    public void SpeedKeysDoNothingInAVersusMatch()
+    {
+        StartDuel();
+
+        Session.Key("<Keyboard>/3");
+
+        Assert.Equal(1f, GM.gameSpeed);
+    }
+
+    [Fact]
+    public void TheStoryClockStandsStillOnTheEnemysTurnAndGivesTimeBackOnTheNext()
+    {
+        LevelManager lm = StartStoryFight(null, () => GM.key_Data.overload[12] = 1, new primalToSpawn(1, "IceGolem", 60, true, false));
+        Session.Key("<Keyboard>/space");
+
+        var enemyTurn = new List<float>();
+        for (int frame = 0; frame < 500 && (enemyTurn.Count == 0 || lm.listPointer == 1); frame++)
+        {
+            Engine.Step(0.02f);
+            if (lm.listPointer == 1) enemyTurn.Add(GM.key_Data.timer);
+        }
+
+        Assert.True(enemyTurn.Count > 10);
+        Assert.Single(enemyTurn.Distinct());
+        Assert.Equal(0, lm.listPointer);
+        Assert.InRange(GM.key_Data.timer, enemyTurn[0] + 4.9f, enemyTurn[0] + 5f);
+    }
+
+    [Fact]
+    public void ATutorialStepThatIsNotShownCannotBeConfirmed()
+    {
+        LevelManager lm = StartTutorialFight();
+
+        lm.TutorialOk(1);
+
+        Assert.True(lm.tutorials[0].activeSelf);
+        Assert.False(lm.tutorials[1].activeSelf);
+        Assert.False(lm.tutorials[2].activeSelf);
+    }
+}
