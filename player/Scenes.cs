@@ -25,8 +25,7 @@ public static partial class Scenes
         { "TestScene", TestScene },
     };
 
-    static readonly List<KeyValuePair<Component, Dictionary<string, int>>> toFill = new List<KeyValuePair<Component, Dictionary<string, int>>>();
-    static readonly Dictionary<Component, string[]> toSkip = new Dictionary<Component, string[]>();
+    static readonly List<(Component component, Dictionary<string, int> sizes, string[] skip)> toFill = new List<(Component, Dictionary<string, int>, string[])>();
 
     /// <summary>Makes the engine build scenes from here and reads the locales; call once at start.</summary>
     public static void Register()
@@ -52,10 +51,9 @@ public static partial class Scenes
         build();
         foreach (var entry in toFill)
         {
-            Wiring.Fill(entry.Key, entry.Value, toSkip.TryGetValue(entry.Key, out string[] skip) ? skip : new string[0]);
+            Wiring.Fill(entry.component, entry.sizes, entry.skip);
         }
         toFill.Clear();
-        toSkip.Clear();
     }
 
     /// <summary>
@@ -75,8 +73,7 @@ public static partial class Scenes
     /// <summary>Has Wiring fill the component's empty fields when the scene is complete.</summary>
     static void Register(Component component, Dictionary<string, int> sizes = null, params string[] skip)
     {
-        toFill.Add(new KeyValuePair<Component, Dictionary<string, int>>(component, sizes));
-        if (skip.Length > 0) toSkip[component] = skip;
+        toFill.Add((component, sizes, skip));
     }
 
     /// <summary>A placeholder that starts switched off in the scene, until the code shows it.</summary>

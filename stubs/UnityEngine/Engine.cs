@@ -16,8 +16,8 @@ namespace UnityEngine
         static readonly List<Behaviour> behaviours = new List<Behaviour>();
         static readonly List<Component> pendingLifecycle = new List<Component>();
         static readonly List<Coroutine> coroutines = new List<Coroutine>();
-        static readonly List<KeyValuePair<Object, float>> destroyQueue = new List<KeyValuePair<Object, float>>();
-        static readonly Dictionary<string, MethodInfo> methods = new Dictionary<string, MethodInfo>();
+        static readonly List<Object> destroyQueue = new List<Object>();
+        static readonly Dictionary<(Type, string, int), MethodInfo> methods = new Dictionary<(Type, string, int), MethodInfo>();
         static int suspended;
         static bool inEndOfFrame;
         static string pendingScene;
@@ -142,7 +142,7 @@ namespace UnityEngine
         public static object Send(Component target, string message, params object[] args)
         {
             Type type = target.GetType();
-            string key = type.FullName + "." + message + "/" + args.Length;
+            var key = (type, message, args.Length);
             if (!methods.TryGetValue(key, out MethodInfo m))
             {
                 for (Type t = type; t != null && m == null; t = t.BaseType)
@@ -308,21 +308,17 @@ namespace UnityEngine
         #endregion
 
         #region destruction and scenes
-        internal static void Destroy(Object obj, float delay)
+        internal static void Destroy(Object obj)
         {
             if (obj is null || obj.destroyed) return;
-            obj.pendingDestroy = true;
-            destroyQueue.Add(new KeyValuePair<Object, float>(obj, Time.time + delay));
+            destroyQueue.Add(obj);
         }
 
         static void DestroyQueued()
         {
-            foreach (var entry in destroyQueue.ToArray())
-            {
-                if (entry.Value > Time.time + 1e-5f) continue;
-                destroyQueue.Remove(entry);
-                DestroyNow(entry.Key);
-            }
+            Object[] queued = destroyQueue.ToArray();
+            destroyQueue.Clear();
+            foreach (Object obj in queued) DestroyNow(obj);
         }
 
         internal static void DestroyNow(Object obj)
@@ -370,7 +366,7 @@ namespace UnityEngine
             {
                 if (!go.destroyed && go.transform.parent == null && !go.persistent) DestroyNow(go);
             }
-            destroyQueue.RemoveAll(e => e.Key.destroyed);
+            destroyQueue.RemoveAll(o => o.destroyed);
             activeScene = name;
             SuspendLifecycle();
             try { sceneLoader?.Invoke(name); }

@@ -13,7 +13,6 @@ namespace UnityEngine
     {
         string _name = "";
         internal bool destroyed;
-        internal bool pendingDestroy;
         static int nextId;
         readonly int id = ++nextId;
 
@@ -183,7 +182,7 @@ namespace UnityEngine
         }
         #endregion
 
-        public static void Destroy(Object obj) => Engine.Destroy(obj, 0f);
+        public static void Destroy(Object obj) => Engine.Destroy(obj);
 
         public static void DontDestroyOnLoad(Object target)
         {
