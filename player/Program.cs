@@ -3,12 +3,19 @@
 // a line, as a player's mouse and keys would reach the scene:
 //   click Component.Method [args]   the button wired to that handler is clicked
 //   click Component@field=value.Method [args]   on the object whose field has that value
+//   click Component#i.Method [args] on the i-th object carrying it (from 0, in scene order: a grid's place)
 //   hover ...                       the same, for a pointer entering or leaving an object
 //   button name                     the button on the object of that name is clicked (its onClick listeners)
+//   choose name i                   entry i of the dropdown on the object of that name is chosen
+//   tick name | untick name         the toggle of that object name or label is ticked or unticked
+//   open scene                      the scene of that name is loaded; its scripts start with the next frame
+//   set Component.field value       a public field is set, as in the inspector (no frame passes: after
+//                                   open, it is what the scene starts with); Component as for click
 //   key name | press name | release name   a key or mouse button (esc space lmb rmb alt c i 1 2 3 q w e r)
 //   wait seconds                    time passes
 //   show [all|name]                 the scene and its active texts (all: every active object;
-//                                   name: the objects of that name, shown or hidden)
+//                                   name: the objects of that name, shown or hidden); a dropdown
+//                                   shows its choice (by name: its entries), a toggle's label its box
 //   quit
 using System;
 using System.Collections.Generic;
@@ -46,6 +53,8 @@ public static class Program
             else script = args[i];
         }
         Console.WriteLine("Save files: " + Application.persistentDataPath);
+        // The project folder (Application.dataPath), where the developer's tools write their files, is the save folder here.
+        Application.dataPath = Application.persistentDataPath;
 
         Scenes.Register();
         UnityEngine.SceneManagement.SceneManager.LoadScene("Menu");
@@ -109,6 +118,30 @@ public static class Program
                 Engine.SceneObjects().First(g => g.activeInHierarchy && g.name == words[1] && g.GetComponent<Button>() != null)
                     .GetComponent<Button>().onClick.Invoke();
                 break;
+            case "choose":
+                TMP_Dropdown dropdown = Engine.SceneObjects().First(g => g.activeInHierarchy && g.name == words[1] && g.GetComponent<TMP_Dropdown>() != null)
+                    .GetComponent<TMP_Dropdown>();
+                int entry = int.Parse(words[2]);
+                if (entry < 0 || entry >= dropdown.options.Count) throw new ArgumentException(words[1] + " has no entry " + entry);
+                dropdown.value = entry;
+                break;
+            case "tick":
+            case "untick":
+                string label = string.Join(" ", words.Skip(1));
+                Engine.SceneObjects().First(g => g.activeInHierarchy && g.GetComponent<Toggle>() != null
+                        && (g.name == label || g.GetComponentInChildren<Text>()?.text == label || g.GetComponentInChildren<TextMeshProUGUI>()?.text == label))
+                    .GetComponent<Toggle>().isOn = words[0] == "tick";
+                break;
+            case "open":
+                UnityEngine.SceneManagement.SceneManager.LoadScene(words[1]);
+                break;
+            case "set":
+                int dot = words[1].LastIndexOf('.');
+                Component component = Find(words[1].Substring(0, dot));
+                FieldInfo field = component.GetType().GetField(words[1].Substring(dot + 1))
+                    ?? throw new ArgumentException(component.GetType().Name + " has no public field " + words[1].Substring(dot + 1));
+                field.SetValue(component, Parse(string.Join(" ", words.Skip(2)), field.FieldType));
+                return true;
             case "click":
             case "hover":
                 Call(words[1], words.Skip(2).ToArray());
@@ -134,29 +167,37 @@ public static class Program
     static void Call(string target, string[] args)
     {
         int dot = target.LastIndexOf('.');
-        string selector = target.Substring(0, dot);
         string method = target.Substring(dot + 1);
-        string typeName = selector.Split('@')[0];
+        Component component = Find(target.Substring(0, dot));
+        Type type = component.GetType();
+
+        MethodInfo m = type.GetMethods().FirstOrDefault(x => x.Name == method && x.GetParameters().Length == args.Length)
+            ?? throw new ArgumentException(type.Name + " has no public " + method + " taking " + args.Length + " arguments");
+        object[] values = m.GetParameters().Select((p, i) => Parse(args[i], p.ParameterType)).ToArray();
+        object result = m.Invoke(component, values);
+        if (result is System.Collections.IEnumerator routine) ((MonoBehaviour)component).StartCoroutine(routine);
+    }
+
+    /// <summary>
+    /// The first active component of the project's type that the selector names: Type, Type@field=value
+    /// (the one whose field has that value) or Type#i (the i-th, from 0, in scene order).
+    /// </summary>
+    static Component Find(string selector)
+    {
+        string typeName = selector.Split('@', '#')[0];
         string[] filter = selector.Contains('@') ? selector.Substring(typeName.Length + 1).Split('=') : null;
+        int index = selector.Contains('#') ? int.Parse(selector.Substring(typeName.Length + 1)) : 0;
 
         Type type = typeof(GM).Assembly.GetType(typeName) ?? throw new ArgumentException("no component '" + typeName + "'");
-        Component component = null;
         foreach (GameObject go in Engine.SceneObjects())
         {
             if (!go.activeInHierarchy) continue;
             Component c = go.GetComponent(type);
             if (c == null) continue;
             if (filter != null && Convert.ToString(type.GetField(filter[0]).GetValue(c), CultureInfo.InvariantCulture) != filter[1]) continue;
-            component = c;
-            break;
+            if (index-- == 0) return c;
         }
-        if (component == null) throw new ArgumentException("no active " + selector + " in the scene");
-
-        MethodInfo m = type.GetMethods().FirstOrDefault(x => x.Name == method && x.GetParameters().Length == args.Length)
-            ?? throw new ArgumentException(typeName + " has no public " + method + " taking " + args.Length + " arguments");
-        object[] values = m.GetParameters().Select((p, i) => Parse(args[i], p.ParameterType)).ToArray();
-        object result = m.Invoke(component, values);
-        if (result is System.Collections.IEnumerator routine) ((MonoBehaviour)component).StartCoroutine(routine);
+        throw new ArgumentException("no active " + selector + " in the scene");
     }
 
     static object Parse(string text, Type type)
@@ -178,6 +219,15 @@ public static class Program
             // A text drawn fully transparent is not on screen.
             TextMeshProUGUI tmp = go.GetComponent<TextMeshProUGUI>();
             string text = tmp != null ? (tmp.color.a > 0f ? tmp.text : "") : go.GetComponent<Text>()?.text ?? "";
+            TMP_Dropdown dropdown = go.GetComponent<TMP_Dropdown>();
+            if (dropdown != null && dropdown.options.Count > 0)
+            {
+                // The chosen entry; shown by name, the dropdown opens with all its entries.
+                text = dropdown.options[dropdown.value].text;
+                if (what != null && what != "all") text += " (" + string.Join(", ", dropdown.options.Select((o, i) => i + " " + o.text)) + ")";
+            }
+            Toggle toggle = go.transform.parent?.GetComponent<Toggle>();
+            if (toggle != null && text.Length > 0) text = (toggle.isOn ? "[x] " : "[ ] ") + text;
             string line = "  " + PathOf(go) + (text.Length > 0 ? ": " + text.Replace("\n", " / ") : "");
             if (what != null && what != "all")
             {

@@ -23,6 +23,9 @@ public static partial class Scenes
         { "WonRun", WonRun },
         { "Ending", Ending },
         { "TestScene", TestScene },
+        // The developer's scenes, that only the player's open command loads (Scenes.Tools.cs).
+        { "MapCreator", MapCreator },
+        { "CsvText", CsvText },
     };
 
     static readonly List<(Component component, Dictionary<string, int> sizes, string[] skip)> toFill = new List<(Component, Dictionary<string, int>, string[])>();

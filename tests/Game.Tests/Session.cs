@@ -61,6 +61,7 @@ public static class Session
         Wiring.ReloadAssets();
         errors.Clear();
         Application.persistentDataPath = saveFolder ?? Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
+        Application.dataPath = Application.persistentDataPath;
         Scenes.Register();
     }
 
