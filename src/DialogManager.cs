@@ -6,18 +6,21 @@ using UnityEngine;
 /// The one persistent dialog box. ShowDialog picks the conversation of a branch whose criteria
 /// are all reached, the most important one among them, skipping a non-repeatable one that was
 /// already shown, and shows its phrases one at a time. When the last phrase is passed the dialog
-/// hides and the scene's manager takes over through AfterDialog.
+/// hides and the scene's manager takes over through AfterDialog; a non-repeatable conversation
+/// of a primal's branch, read to its end the first time, counts on that primal's codex stats.
 /// </summary>
 public class DialogManager : MonoBehaviour
 {
     public static DialogManager instance;
 
     [SerializeField] private DialogsSO dialogs;
+    [SerializeField] private StatKeeperSO stats;
     [SerializeField] private GameObject dialogPanel;
     [SerializeField] private TextMeshProUGUI speakerText;
     [SerializeField] private TextMeshProUGUI phraseText;
 
     Conversation currentConversation;
+    conversationType currentType;
     int phraseOn;
 
     void Awake()
@@ -35,6 +38,7 @@ public class DialogManager : MonoBehaviour
     public void ShowDialog(conversationType type)
     {
         currentConversation = null;
+        currentType = type;
         foreach (Dialogbranch branch in dialogs.dialogBranches)
         {
             if (branch.whichBranch != type) continue;
@@ -90,6 +94,14 @@ public class DialogManager : MonoBehaviour
             return;
         }
         currentConversation.numberOfRepeats++;
+        // A primal's branch read to its end the first time counts towards its codex glossary.
+        if (!currentConversation.isRepeatable && currentConversation.numberOfRepeats == 1)
+        {
+            foreach (PrimalStats stat in stats.allPrimalsStats)
+            {
+                if (OptionsManager.primalNameToConversationDict.TryGetValue(stat.codeName, out conversationType type) && type == currentType) stat.dialogsDone++;
+            }
+        }
         EndDialog();
     }
 

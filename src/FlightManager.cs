@@ -2050,6 +2050,7 @@ public class FlightManager : MonoBehaviour
     public void LoadProgress()
     {
         OptionsManager.instance.SerializeJson_Load(false);
+        UpdateBank();
     }
 
     /// <summary>

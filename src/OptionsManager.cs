@@ -75,7 +75,7 @@ public class OptionsManager : MonoBehaviour
     const string CODEX_SUFFIX = "-codex";
     string relativeSaveFilePath => SAVE_FILE_NAME + (GM.prologue ? PROLOGUE_SUFFIX : string.Empty);
 
-    readonly Dictionary<string, conversationType> primalNameToConversationDict = new Dictionary<string, conversationType>()
+    public static readonly Dictionary<string, conversationType> primalNameToConversationDict = new Dictionary<string, conversationType>()
     {
         { "IceGolem", conversationType.recruitGlacier },
         { "FlowerMan", conversationType.recruitRobus },
@@ -469,7 +469,7 @@ public class OptionsManager : MonoBehaviour
     {
         AudioManager.instance.PlaySound("button_sound");
         ChangeDisplayOption(toWhich);
-        GM.key_Data.displaySetting = toWhich;
+        if (toWhich >= 0 && toWhich <= 2) GM.key_Data.displaySetting = toWhich;
         saveSettingsOnExit = true;
     }
 

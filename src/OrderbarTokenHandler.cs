@@ -120,42 +120,52 @@ public class OrderbarTokenHandler : MonoBehaviour
             if (listPos == 0 && tokenValue == 1)
             {
             tokenObjs2[tokenNumber].GetComponent<Image>().sprite = tokenSprs[0];
+            lastList[tokenNumber] = tokenName.fire;
             }
             if (listPos == 1 && tokenValue == 1)
             {
             tokenObjs2[tokenNumber].GetComponent<Image>().sprite = tokenSprs[1];
+            lastList[tokenNumber] = tokenName.taunt;
             }
             if (listPos == 2 && tokenValue == 1)
             {
             tokenObjs2[tokenNumber].GetComponent<Image>().sprite = tokenSprs[2];
+            lastList[tokenNumber] = tokenName.sturdy;
             }
             if (listPos == 2 && tokenValue == -1)
             {
             tokenObjs2[tokenNumber].GetComponent<Image>().sprite = tokenSprs[3];
+            lastList[tokenNumber] = tokenName.stun;
             }
             if (listPos == 3 && tokenValue == 1)
             {
             tokenObjs2[tokenNumber].GetComponent<Image>().sprite = tokenSprs[4];
+            lastList[tokenNumber] = tokenName.speed;
             }
             if (listPos == 3 && tokenValue == -1)
             {
             tokenObjs2[tokenNumber].GetComponent<Image>().sprite = tokenSprs[5];
+            lastList[tokenNumber] = tokenName.slow;
             }
             if (listPos == 4 && tokenValue == 1)
             {
             tokenObjs2[tokenNumber].GetComponent<Image>().sprite = tokenSprs[6];
+            lastList[tokenNumber] = tokenName.empower;
             }
             if (listPos == 4 && tokenValue == -1)
             {
             tokenObjs2[tokenNumber].GetComponent<Image>().sprite = tokenSprs[7];
+            lastList[tokenNumber] = tokenName.weaken;
             }
             if (listPos == 5 && tokenValue == 1)
             {
             tokenObjs2[tokenNumber].GetComponent<Image>().sprite = tokenSprs[8];
+            lastList[tokenNumber] = tokenName.block;
             }
             if (listPos == 5 && tokenValue == -1)
             {
             tokenObjs2[tokenNumber].GetComponent<Image>().sprite = tokenSprs[9];
+            lastList[tokenNumber] = tokenName.pierce;
             }
         }
     }

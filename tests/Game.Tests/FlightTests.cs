@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using Newtonsoft.Json;
 using TMPro;
 using UnityEngine;
 using UnityEngine.InputSystem;
@@ -128,6 +129,27 @@ public class FlightTests
         Assert.True(flight.mm.buttons[1].activeSelf);
         Assert.False(flight.mm.buttons[2].activeSelf);
         Assert.Equal(mapEncounter.empty, GM.key_Data.currentRun.PremadeChoices[1].encounters[2]);
+        Assert.Empty(Session.errors);
+    }
+
+    [Fact]
+    public void RecruitsConversationReadToItsEndCompletesItsGlossary()
+    {
+        FlightManager flight = EnterPrologue();
+        Travel(flight, 0);
+        string recruit = flight.primalsToChoose[0];
+        Session.Find<PrimalInfo>().ChoosePrimal(0);
+        Session.Run(1.1f);
+        SkipDialog();
+        Session.Run(6f);
+
+        PrimalStats saved = JsonConvert.DeserializeObject<PrimalStats[]>(File.ReadAllText(Path.Combine(Application.persistentDataPath, "saved-data-codex.json"))).Single(p => p.codeName == recruit);
+        Assert.Equal(1, saved.dialogsDone);
+        Assert.Equal(saved.allDialogs, saved.dialogsDone);
+        Session.Key("<Keyboard>/c");
+        Session.Find<Codex>().ShowSinglePrimal(saved.globalID);
+        Assert.DoesNotContain("<color", Text("glossary"));
+        Assert.Contains(EAchievements.UnlockFullGlossaryofaPrimal, GM.key_Data.achievementsGot);
         Assert.Empty(Session.errors);
     }
 
@@ -440,6 +462,19 @@ public class FlightTests
         Session.Run(0.1f);
         Assert.Equal(0, GM.key_Data.pathProgression);
         Assert.NotEqual(77, GM.key_Data.cash);
+        Assert.Empty(Session.errors);
+    }
+
+    [Fact]
+    public void LoadingTheSaveShowsItsCashInTheBank()
+    {
+        FlightManager flight = EnterPrologue();
+        flight.CheatGold();
+
+        flight.LoadProgress();
+
+        Assert.Equal(0, GM.key_Data.cash);
+        Assert.Equal("0", flight.BankTextObjs[0].GetComponent<TextMeshProUGUI>().text);
         Assert.Empty(Session.errors);
     }
 

@@ -67,6 +67,19 @@ public class MenuTests
     }
 
     [Fact]
+    public void RefusedDisplayIndexLeavesTheSavedSetting()
+    {
+        string folder = Session.Launch();
+        Session.Key("<Keyboard>/escape");
+
+        OptionsManager.instance.ChangeDisplayOptionButton(1);
+        OptionsManager.instance.ChangeDisplayOptionButton(5);
+        Session.Key("<Keyboard>/escape");
+
+        Assert.Contains("\"displaySetting\":1,", File.ReadAllText(Path.Combine(folder, "saved-data.json")));
+    }
+
+    [Fact]
     public void AchievementIsKeptOnceAndNotInThePrologue()
     {
         Session.Launch();
