@@ -73,6 +73,6 @@ public static partial class Scenes
             r.criteriaParent = Wiring.Make("Criteria", r.transform).transform;
         });
         Add<AudioManager>("AudioManager", setup: Audio);
-        Add<DialogManager>("DialogManager");
+        Add<DialogManager>("DialogManager", setup: Dialog);
     }
 }

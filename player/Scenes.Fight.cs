@@ -1,10 +1,11 @@
 // The console player's part of the engine: the FightScene scene (see Scenes.cs). The battle: the
 // object tagged "levelManager" carries LevelManager with the board (MapRenderer), the run
 // modifiers (BuffsManager), the computer player (AI) and the ability texts (TextManager); the
-// "arena" holds the tiles, units and bushes; the turn-order bar, the mana crystals, the end-panel
-// spawners and the timers sit beside it. The prefabs the code instantiates (tiles, units, bushes,
-// projectiles, zones, crystals, effects) are built here with the children their scripts use, and
-// their animators carry the states and the animation events the clips would send.
+// "arena" holds the tiles, units, bushes and a pulsing light; the turn-order bar, the mana
+// crystals, the end-panel spawners (their vials are on the end screen) and the timers sit beside
+// it. The prefabs the code instantiates (tiles, units, bushes, projectiles, zones, crystals,
+// effects) are built here with the children their scripts use, and their animators carry the
+// states and the animation events the clips would send.
 using System.Collections.Generic;
 using TMPro;
 using UnityEngine;
@@ -40,14 +41,17 @@ public static partial class Scenes
         var spawners = new DeadPrimalSpawner[3];
         GameObject timer = null, pvpTimers = null;
 
-        Add<LevelManager>("LevelManager", "levelManager", setup: lm =>
+        // The parts of the battle that find each other with GetComponent, added before LevelManager
+        // so they start first: with automatic placement LevelManager.Start finishes the board, and
+        // that reads the modifiers and the ability texts.
+        GameObject levelManagerObj = Wiring.Make("LevelManager", null, "levelManager");
+        Register(levelManagerObj.AddComponent<MapRenderer>(), null, "levelManager");
+        Register(levelManagerObj.AddComponent<BuffsManager>(), new Dictionary<string, int> { { "manaSeals", 10 } });
+        Register(levelManagerObj.AddComponent<AI>());
+        Register(levelManagerObj.AddComponent<TextManager>(), new Dictionary<string, int> { { "Popup", 10 }, { "TitleObj", 10 }, { "TextObj", 10 }, { "tokenHandlers", 10 } });
+        AddTo<LevelManager>(levelManagerObj, setup: lm =>
         {
             GameObject go = lm.gameObject;
-            // The parts of the battle that find each other with GetComponent.
-            Register(go.AddComponent<MapRenderer>(), null, "levelManager");
-            Register(go.AddComponent<BuffsManager>(), new Dictionary<string, int> { { "manaSeals", 10 } });
-            Register(go.AddComponent<AI>());
-            Register(go.AddComponent<TextManager>(), new Dictionary<string, int> { { "Popup", 10 }, { "TitleObj", 10 }, { "TextObj", 10 }, { "tokenHandlers", 10 } });
             MapRenderer map = go.GetComponent<MapRenderer>();
             map.levelManager = lm;
             map.arena = arena;
@@ -91,6 +95,18 @@ public static partial class Scenes
             lm.allInside2 = Inactive("allInside2", lm.StoryEndPanelInside2.transform);
             lm.vials = Inactive("vials", ui);
             lm.vials2 = Wiring.Placeholder("vials2", lm.vials.transform);
+            // The end screen's three vials, one for each spawner of remains (allies, enemies, gems
+            // and coins): what lands in one sets off a firework there and shakes the board camera.
+            GameObject vialFirework = Fight.Effect("vialFirework", 0.5f);
+            for (int i = 0; i < 3; i++)
+            {
+                vial v = Wiring.Placeholder("Vial" + i, lm.vials.transform).AddComponent<vial>();
+                v.firework = vialFirework;
+                v.cameraMov = cameraMov;
+            }
+            // The bank's cash and gem texts sit in it, so they hide with it.
+            lm.BankObj = Wiring.Placeholder("BankObj", ui);
+            lm.BankTextObjs = new[] { Wiring.Placeholder("BankTextObjs0", lm.BankObj.transform), Wiring.Placeholder("BankTextObjs1", lm.BankObj.transform) };
             SetPrivate(lm, "escLock", Inactive("escLock", ui));
             lm.arrows = Inactive("arrows", ui);
             lm.endPanel = Inactive("endPanel", ui, 3);
@@ -252,6 +268,15 @@ public static partial class Scenes
         }
         pvpTimers.SetActive(false);
         levelManager.pvpTimers = pvpTimers;
+
+        // A pulsing 2D light over the board; it starts after the board is built, as its bounds grow
+        // with the board's size.
+        LightController light = Wiring.Make("Light", arena.transform).AddComponent<LightController>();
+        light.myLight = light.gameObject.AddComponent<UnityEngine.Rendering.Universal.Light2D>();
+        light.lightRadius = 1f;
+        light.randomiser_min = 0.9f; light.randomiser_max = 1.1f;
+        light.pulsating_min = 0.8f; light.pulsating_max = 1.2f;
+        light.pulsatingSpeed = 0.5f;
 
         // Each primal of the data asset spawns its own prefab.
         foreach (primalInfo p in Wiring.Asset<PrimalsSO>().primalsInfo)

@@ -8,28 +8,31 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using TMPro;
 using UnityEngine;
+using UnityEngine.UI;
 
 public static partial class Scenes
 {
     static void Flight()
     {
         // The recruit and enemy pools by biome (fire, nature, arcana, desert, ice, then the bots):
-        // the game data holds one tier I and one tier II primal per colour but red, and the bots
-        // are its only tier 0 creatures.
-        string[] bots = { "JoustingBot", "GunnerBot" };
+        // each creature stands in the one list of its tier. The game data holds one tier I and one
+        // tier II primal per colour but red, and two tier 0 bots, in the bots list; the runs draw
+        // their recruits from tiers I and II and the enemies they roll from the tier 0 bots.
         string[] none = new string[0];
-        string[][] tierIPrimals = { none, new[] { "FlowerMan" }, new[] { "CrystalFrog" }, new[] { "Moth" }, new[] { "IceGolem" }, bots };
-        string[][] tierIIPrimals = { none, new[] { "FlowerMan2" }, new[] { "CrystalFrog2" }, new[] { "Moth2" }, new[] { "IceGolem2" } };
         MainCamera();
         FlightManager flight = Add<FlightManager>("FlightManager", setup: f =>
         {
-            f.primalsTier0 = Pools(bots, bots, bots, bots, bots, bots);
-            f.primalsTier1 = Pools(tierIPrimals);
-            f.primalsTier2 = Pools(tierIIPrimals);
+            f.primalsTier0 = Pools(none, none, none, none, none, new[] { "JoustingBot", "GunnerBot" });
+            f.primalsTier1 = Pools(none, new[] { "FlowerMan" }, new[] { "CrystalFrog" }, new[] { "Moth" }, new[] { "IceGolem" }, none);
+            f.primalsTier2 = Pools(none, new[] { "FlowerMan2" }, new[] { "CrystalFrog2" }, new[] { "Moth2" }, new[] { "IceGolem2" });
             f.primalsTier3 = Pools(none, none, none, none, none);
+            // The bank's cash and gem texts sit in it, so they hide with it.
+            f.BankObj = Wiring.Placeholder("BankObj", f.transform);
+            f.BankTextObjs = new[] { Wiring.Placeholder("BankTextObjs0", f.BankObj.transform), Wiring.Placeholder("BankTextObjs1", f.BankObj.transform) };
         }, sizes: new Dictionary<string, int> { { "pillarsObjs", 3 }, { "pillarSprsInOrder", 15 }, { "perches", 5 },
-            { "BankTextObjs", 2 }, { "regionTextSprs", 5 } });
+            { "regionTextSprs", 5 } });
         Managers();
 
         // The rocks: entered at Rocks_Idle2 (away), as the controller's default state.
@@ -70,10 +73,21 @@ public static partial class Scenes
             m.names = encounters.Select(e => "encounter_" + e).ToArray();
             m.descriptions = encounters.Select(e => "encounter_" + e + "_description").ToArray();
             m.buttonSprites = encounters.Select(e => new Sprite { name = "island_" + e }).ToArray();
+            // The island tooltip holds its texts, icons and cover, and the fight part with the
+            // enemy counts: moving on hides them all.
             m.tooltip = Inactive("Tooltip", m.transform);
-            m.combatTooltip = Inactive("CombatTooltip", m.transform);
+            m.combatTooltip = Inactive("CombatTooltip", m.tooltip.transform);
+            foreach (string text in new[] { "locationName", "locationDescription", "goldAmount", "gemsAmount", "healAmount", "percent1", "percent2", "percent3", "islandNumber" })
+            {
+                typeof(MapManager).GetField(text).SetValue(m, Wiring.Placeholder(text, m.tooltip.transform).GetComponent<TextMeshProUGUI>());
+            }
+            m.locationIcon = Wiring.Placeholder("locationIcon", m.tooltip.transform).GetComponent<Image>();
+            m.buttonCover = Wiring.Placeholder("buttonCover", m.tooltip.transform).GetComponent<Image>();
+            m.stars = Wiring.Placeholder("stars", m.tooltip.transform);
+            m.challenge = Wiring.Placeholder("challenge", m.combatTooltip.transform).GetComponent<TextMeshProUGUI>();
+            m.primalNumber = Enumerable.Range(0, 4).Select(i => Wiring.Placeholder("primalNumber" + i, m.combatTooltip.transform).GetComponent<TextMeshProUGUI>()).ToArray();
         }, sizes: new Dictionary<string, int> { { "lines", 60 }, { "buttonHighlightedSprites", 12 },
-            { "buttonPressedSprites", 12 }, { "primalNumber", 4 } }, skip: "connectionLevels");
+            { "buttonPressedSprites", 12 } }, skip: "connectionLevels");
 
         Add<CurrencyValve>("CurrencyValve", setup: v =>
         {
@@ -136,9 +150,11 @@ public static partial class Scenes
             p.additionalInfo = Inactive("AdditionalInfo", p.transform);
             p.finishTradingButton = Inactive("FinishTrading", p.transform);
             p.merchantObj = Inactive("Merchant", p.transform);
+            // The sold-out marks show on a slot once it is bought.
+            p.soldOutObjects = Inactive("soldOutObjects", p.transform, 3);
             p.gameObject.SetActive(false);
         }, sizes: new Dictionary<string, int> { { "infoTitle", 4 }, { "infoText", 4 }, { "infoIcon", 4 }, { "manaCrystals", 20 },
-            { "netManaObjects", 4 }, { "borderObjects", 3 }, { "borderIntractObjects", 3 }, { "soldOutObjects", 3 }, { "priceObjects", 3 },
+            { "netManaObjects", 4 }, { "borderObjects", 3 }, { "borderIntractObjects", 3 }, { "priceObjects", 3 },
             { "priceBackdropObjects", 3 }, { "priceBackdropObjectsD", 2 }, { "hpText", 3 }, { "tokenHandlers", 4 }, { "currencies", 2 },
             { "merchantSpr", 5 } });
         flight.PrimalInfoGo = primalInfo.gameObject;

@@ -5,6 +5,7 @@
 // game: the first copies stay for the whole session and later copies remove themselves.
 using System;
 using System.Collections.Generic;
+using TMPro;
 using UnityEngine;
 using UnityEngine.Localization;
 using UnityEngine.Localization.Settings;
@@ -27,10 +28,14 @@ public static partial class Scenes
 
     static readonly List<(Component component, Dictionary<string, int> sizes, string[] skip)> toFill = new List<(Component, Dictionary<string, int>, string[])>();
 
-    /// <summary>Makes the engine build scenes from here and reads the locales; call once at start.</summary>
+    /// <summary>
+    /// Makes the engine build scenes from here, makes the save folder (the engine's persistent data
+    /// folder exists before any script runs) and reads the locales; call once at start.
+    /// </summary>
     public static void Register()
     {
         Engine.sceneLoader = Load;
+        System.IO.Directory.CreateDirectory(Application.persistentDataPath);
         if (LocalizationSettings.AvailableLocales.Locales.Count == 0)
         {
             foreach (string code in Wiring.Read<string[]>("locales.json"))
@@ -61,9 +66,12 @@ public static partial class Scenes
     /// other fields are filled once the whole scene exists. sizes gives array lengths by field.
     /// </summary>
     static T Add<T>(string name, string tag = null, Transform parent = null, Action<T> setup = null,
-        Dictionary<string, int> sizes = null, params string[] skip) where T : Component
+        Dictionary<string, int> sizes = null, params string[] skip) where T : Component =>
+        AddTo(Wiring.Make(name, parent, tag), setup, sizes, skip);
+
+    /// <summary>As Add, on an object the scene already holds: the components of an object wake and start in the order they were added.</summary>
+    static T AddTo<T>(GameObject go, Action<T> setup = null, Dictionary<string, int> sizes = null, params string[] skip) where T : Component
     {
-        GameObject go = Wiring.Make(name, parent, tag);
         T component = go.AddComponent<T>();
         setup?.Invoke(component);
         Register(component, sizes, skip);
@@ -104,21 +112,32 @@ public static partial class Scenes
 
     /// <summary>
     /// The three managers every scene holds. Their order is the order they wake in: the audio and
-    /// dialog managers must be there when the options manager loads or resets the save.
+    /// dialog managers must be there when the options manager loads or resets the save, and the
+    /// log writer on the options object listens before it, so errors at boot reach LogFile.txt.
     /// </summary>
     static void Managers()
     {
         Add<AudioManager>("AudioManager", setup: Audio);
-        Add<DialogManager>("DialogManager");
-        Add<OptionsManager>("OptionsManager", setup: o =>
+        Add<DialogManager>("DialogManager", setup: Dialog);
+        GameObject options = Wiring.Make("OptionsManager");
+        options.AddComponent<DebugWriter>();
+        AddTo<OptionsManager>(options, setup: o =>
             {
                 o.gameObject.AddComponent<Canvas>();
-                o.gameObject.AddComponent<DebugWriter>();
                 // The skirmish builder's starting maps, a data asset of their own.
                 SetPrivate(o, "baseMaps", Wiring.Read<MapSO>("baseMaps.json"));
             },
             sizes: new Dictionary<string, int> { { "R_panels", 15 }, { "Button_Texts", 15 }, { "Layer_panels", 2 }, { "displayImages", 3 } },
             skip: new[] { "equipment", "codex", "boonStart" });
+    }
+
+    /// <summary>The dialog box: the speaker and phrase texts sit in the panel, so they hide with it.</summary>
+    static void Dialog(DialogManager dialog)
+    {
+        GameObject panel = Wiring.Placeholder("dialogPanel", dialog.transform);
+        SetPrivate(dialog, "dialogPanel", panel);
+        SetPrivate(dialog, "speakerText", Wiring.Placeholder("speakerText", panel.transform).GetComponent<TextMeshProUGUI>());
+        SetPrivate(dialog, "phraseText", Wiring.Placeholder("phraseText", panel.transform).GetComponent<TextMeshProUGUI>());
     }
 
     /// <summary>The sounds the code plays by name, the music banks and the ending voices, from data/audio.json.</summary>
@@ -172,7 +191,13 @@ public static partial class Scenes
     static void Menu()
     {
         MainCamera();
-        Add<LoadManager>("LoadManager");
+        // The wishlist and versus prompts start hidden until the code asks.
+        Add<LoadManager>("LoadManager", setup: l =>
+        {
+            l.askForWishlist = Inactive("askForWishlist", l.transform);
+            l.askForWishlist2 = Inactive("askForWishlist2", l.transform);
+            l.askForVersus = Inactive("askForVersus", l.transform);
+        });
         Managers();
         Add<CreditsScroller>("Credits", "Credits", setup: c =>
         {
@@ -180,6 +205,8 @@ public static partial class Scenes
             c.scrollRect = Wiring.Make("CreditsScroll", c.transform).AddComponent<ScrollRect>();
             c.scrollRect.content = (RectTransform)Wiring.Make("CreditsText", c.scrollRect.transform).transform;
             c.scrollRect.content.sizeDelta = new Vector2(800f, 600f);
+            // The scroll shows once the credits start rolling.
+            c.scrollRect.gameObject.SetActive(false);
         },
             sizes: new Dictionary<string, int> { { "speedValveSprites", 3 } });
         Add<CursorControler>("Cursor");

@@ -39,6 +39,7 @@ public class ArenaTests
     {
         Session.Launch();
         LoadManager menu = Session.Find<LoadManager>();
+        Assert.False(menu.askForVersus.activeSelf || menu.askForWishlist.activeSelf || menu.askForWishlist2.activeSelf);
 
         menu.PvPbutton();
         Session.Run(0.1f);
@@ -69,11 +70,9 @@ public class ArenaTests
         Assert.Empty(Session.errors);
     }
 
-    [Fact]
-    public void DraftAgainstAiSendsBothTeamsToTheFight()
+    /// <summary>A draft against the AI on the first island, picking FlowerMan, CrystalFrog, FlowerMan; frames pass until the fight.</summary>
+    static void DraftAgainstAi(arenaManager arena)
     {
-        LaunchArena();
-        arenaManager arena = Session.Find<arenaManager>();
         arena.Play(true);
         Session.Run(0.6f);
         arena.HighlightIsland(0);
@@ -85,13 +84,38 @@ public class ArenaTests
             Session.Run(0.6f);
         }
         Assert.Empty(Session.errors);
-
         RunUntilScene("FightScene");
+    }
+
+    [Fact]
+    public void DraftAgainstAiSendsBothTeamsToTheFight()
+    {
+        LaunchArena();
+        arenaManager arena = Session.Find<arenaManager>();
+        DraftAgainstAi(arena);
 
         Assert.Equal("Map1", GM.mapToLoad);
         Assert.Equal(new[] { "FlowerMan", "CrystalFrog", "FlowerMan" }, Team(0));
         Assert.Equal(arena.aiSpawnLists.Single(l => l.lengthRef == 3).primalSet.Select(i => arena.names[i]), Team(1));
         Assert.Equal(1, GM.primalsToFetch[0].team);
+    }
+
+    [Fact]
+    public void AutomaticPlacementPlacesEveryUnitFillsTheBarAndTheAiPlays()
+    {
+        LaunchArena();
+        arenaManager arena = Session.Find<arenaManager>();
+        arena.TogglePrimalPlacing();
+        DraftAgainstAi(arena);
+        Session.Run(8f);
+        LevelManager lm = Session.Find<LevelManager>();
+
+        Assert.Empty(Session.errors);
+        Assert.Equal(6, lm.primalsOnBoardList.Count);
+        Assert.All(lm.primalsOnBoardList, p => Assert.Contains(lm.barScr.listOfContents, c => c.primalNr == p.primalNumber));
+        // The AI's two first units have moved and the turn is the player's.
+        Assert.True(lm.primalsOnBoardList[0].moved && lm.primalsOnBoardList[1].moved);
+        Assert.Equal(0, lm.primalsOnBoardList[lm.listPointer].team);
     }
 
     [Fact]

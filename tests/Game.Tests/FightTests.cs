@@ -265,6 +265,38 @@ public class FightTests
     }
 
     [Fact]
+    public void RemainsLandingInAVialOfTheEndScreenSetOffAFirework()
+    {
+        LevelManager lm = StartStoryFight(null, new primalToSpawn(1, "IceGolem", 1, false, false));
+        WalkNextToEnemy(lm);
+        Session.Key("<Keyboard>/e");
+        ClickHex(Unit(lm, 1).myHex);
+        Session.Run(5f);
+        GameObject remains = lm.dpSpawners[1].transform.Cast<Transform>().First().gameObject;
+        vial jar = lm.vials.GetComponentInChildren<vial>();
+
+        // The engine's physics would send this when the remains fall into the vial.
+        Engine.Send(jar, "OnCollisionEnter2D", new Collision2D { gameObject = remains, contacts = new[] { new ContactPoint2D { point = new Vector2(5f, 7f) } } });
+
+        Transform firework = jar.transform.Cast<Transform>().Last();
+        Assert.Equal("vialFirework(Clone)", firework.name);
+        Assert.Equal(new Vector3(5f, 7f, 0f), firework.position);
+        Assert.Empty(Session.errors);
+    }
+
+    [Fact]
+    public void TheBoardLightPulses()
+    {
+        StartDuel();
+        LightController light = Session.Find<LightController>();
+        float intensity = light.myLight.intensity;
+
+        Session.Run(0.5f);
+
+        Assert.NotEqual(intensity, light.myLight.intensity);
+    }
+
+    [Fact]
     public void SurrenderingAStoryFightEndsTheRunInTheBase()
     {
         LevelManager lm = StartStoryFight(null, new primalToSpawn(1, "IceGolem", 60, true, false));

@@ -102,6 +102,7 @@ public class FlightTests
         Assert.Equal("The wind carries us on.", Text("phraseText"));
         Session.Key("<Keyboard>/space");
         Assert.False(GM.showingDialog);
+        Assert.Null(GameObject.Find("phraseText"));
         Assert.True(Session.Find<FlightManager>().mm.canGoForward);
         Assert.Empty(Session.errors);
     }
@@ -112,6 +113,7 @@ public class FlightTests
         FlightManager flight = EnterPrologue();
         Travel(flight, 0);
         string recruit = flight.primalsToChoose[0];
+        Assert.Null(GameObject.Find("islandNumber"));
 
         Session.Find<PrimalInfo>().ChoosePrimal(0);
         Session.Run(1.1f);
@@ -206,6 +208,8 @@ public class FlightTests
         string creature = flight.primalsToChoose[1];
         int price = int.Parse(merchant.priceObjects[1].GetComponent<TextMeshProUGUI>().text);
 
+        Assert.Null(GameObject.Find("BankTextObjs0"));
+        Assert.DoesNotContain(merchant.soldOutObjects, o => o.activeSelf);
         Assert.True(GM.showingDialog);
         SkipDialog();
         merchant.ChoosePrimal(1);
@@ -236,6 +240,17 @@ public class FlightTests
         Assert.Single(GM.key_Data.team);
         Assert.Equal(10, GM.key_Data.cash);
         Assert.Empty(Session.errors);
+    }
+
+    [Fact]
+    public void CombatTooltipCountsEachEnemyInItsTier()
+    {
+        FlightManager flight = EnterPrologue();
+
+        flight.mm.ClickOnButton(3);
+
+        Assert.Equal(new[] { "JoustingBot", "GunnerBot" }, GM.key_Data.currentRun.fightsToOpenWith[0].enemiesToSpawn);
+        Assert.Equal(new[] { "2", "0", "0", "0" }, flight.mm.primalNumber.Select(t => t.text));
     }
 
     [Fact]
@@ -301,6 +316,48 @@ public class FlightTests
         Assert.False(equipment.equipmentOpen);
         Assert.Equal(1, GM.key_Data.pathProgression);
         Assert.True(GM.showingDialog);
+        Assert.Empty(Session.errors);
+    }
+
+    [Fact]
+    public void TheHubsRunReachesAnEighthPrimalAndTheCull()
+    {
+        EnterHub();
+        FlightManager flight = StartRunFromHub();
+        Travel(flight, 1);
+        Session.Run(1f);
+        // The team is placed, then the opening fight is won through the game's skip, which pays
+        // each enemy as killed.
+        LevelManager lm = Session.Find<LevelManager>();
+        foreach (int hex in lm.GetComponent<MapRenderer>().spawnHexes0.Take(2))
+        {
+            FightTests.ClickHex(hex);
+            Session.Run(1f);
+        }
+        lm.CheatButtonSkip1();
+        Session.Run(2f);
+        lm.StoryEndRun();
+        Session.Run(4f);
+        SkipDialog();
+        Session.Run(6f);
+        flight = Session.Find<FlightManager>();
+
+        foreach (int island in new[] { 0, 1, 1, 1, 1 })
+        {
+            Travel(flight, island);
+            Session.Find<PrimalInfo>().ChoosePrimal(0);
+            Session.Run(1.1f);
+            SkipDialog();
+            Session.Run(6f);
+        }
+        Assert.Equal(7, GM.key_Data.team.Count);
+        Travel(flight, 2);
+        Session.Run(2f);
+        SkipDialog();
+        Session.Find<PrimalInfo>().ChoosePrimal(1);
+
+        Assert.Equal(8, GM.key_Data.team.Count);
+        Assert.True(GM.dealingWithExcessPrimal);
         Assert.Empty(Session.errors);
     }
 

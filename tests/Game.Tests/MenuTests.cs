@@ -159,9 +159,11 @@ public class MenuTests
     {
         Session.Launch();
         CreditsScroller credits = Session.Find<CreditsScroller>();
+        Assert.False(credits.scrollRect.gameObject.activeSelf);
 
         credits.StartScrolling();
         Session.Run(1f);
+        Assert.True(credits.scrollRect.gameObject.activeSelf);
         Assert.False(credits.scrollingDone);
         Assert.InRange(credits.scrollRect.verticalNormalizedPosition, 0.01f, 0.99f);
 
@@ -173,12 +175,14 @@ public class MenuTests
     }
 
     [Fact]
-    public void WarningsAreWrittenToTheLogFile()
+    public void BootErrorsAndWarningsAreWrittenToTheLogFile()
     {
         string folder = Session.Launch();
 
         Debug.LogWarning("something odd");
 
-        Assert.Contains("Warning: something odd", File.ReadAllText(Path.Combine(folder, "LogFile.txt")));
+        string log = File.ReadAllText(Path.Combine(folder, "LogFile.txt"));
+        Assert.Contains("Error: Cannot load file at", log);
+        Assert.Contains("Warning: something odd", log);
     }
 }
