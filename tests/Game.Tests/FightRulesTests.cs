@@ -13,13 +13,17 @@ public class FightRulesTests
     [Fact]
     public void AStunnedUnitLosesItsTurn()
     {
-        LevelManager lm = StartDuel();
+        LevelManager lm = StartDuel(unit: "CrystalFrog");
+        MapRenderer map = lm.GetComponent<MapRenderer>();
         MovePrimal golem = Unit(lm, 1);
         int golemHex = golem.myHex;
+        // The frog teleports two hexes from the enemy, out of its own shards' way.
+        Use("q", Enumerable.Range(0, 16).First(h => Hex(h).type == "Plain" && map.CalculateDistanceFromOrigin(h, golemHex) == 2
+            && map.CalculateDistanceFromOrigin(h, Unit(lm, 0).myHex) <= 3));
 
-        PunchWithTokens(lm, 0, 0, -1, 0, 0, 0);
-        Session.Run(0.5f);
+        Use("e", golemHex, 1f);
         Assert.Equal(-1, OnBoard(lm, 1).tokens[2]);
+        Assert.True(golem.currenthp < golem.maxhp);
         Session.Run(3f);
 
         Assert.Equal(0, lm.listPointer);
@@ -32,9 +36,9 @@ public class FightRulesTests
     [Fact]
     public void FireThatBurnsTheLastEnemyEndsTheMatch()
     {
-        LevelManager lm = StartDuel(enemyHealth: 7);
+        LevelManager lm = StartDuel(enemyHealth: 7, unit: "Moth2");
 
-        PunchWithTokens(lm, 1, 0, 0, 0, 0, 0);
+        SetEnemyOnFire(lm);
         Session.Run(5f);
 
         Assert.DoesNotContain(lm.primalsOnBoardList, p => p.team == 1);
@@ -45,19 +49,22 @@ public class FightRulesTests
     }
 
     [Fact]
-    public void AnEmpoweredUnitsNextHitDealsItsGreatestDamageAndUsesTheTokenUp()
+    public void SpendingAllManaShieldsTheTeamAndEmpowersItsNextHit()
     {
-        LevelManager lm = StartDuel();
+        LevelManager lm = StartDuel(unit: "Moth2");
         MovePrimal moth = Unit(lm, 0), golem = Unit(lm, 1);
-        PunchWithTokens(lm, 0, 0, 0, 0, 1, 0);
-        Session.Run(3f);
+        WalkNextToEnemy(lm);
 
-        Session.Key("<Keyboard>/e");
-        ClickHex(moth.myHex);
-        Session.Run(3f);
+        // Hearth spends the one red mana of the flight: (1 + 1) x 2..3 shield, and empower.
+        Use("r", moth.myHex);
+        Assert.Equal(0, lm.player0Mana[0]);
+        Assert.InRange(moth.shields, 4, 6);
+        Assert.Equal(1, OnBoard(lm, 0).tokens[4]);
+        Skip(1);
+        Use("e", golem.myHex, 0.5f);
 
-        Assert.Equal(moth.maxhp - golem.abilityAttack1.e_damageMax, moth.currenthp);
-        Assert.Equal(0, OnBoard(lm, 1).tokens[4]);
+        Assert.Equal(golem.maxhp - moth.abilityAttack1.e_damageMax, golem.currenthp);
+        Assert.Equal(0, OnBoard(lm, 0).tokens[4]);
         Assert.Empty(Session.errors);
     }
 
@@ -66,7 +73,15 @@ public class FightRulesTests
     [InlineData("3333311331133333", true)] // the middle is an island in a lake
     public void APushIntoWaterOrOffTheBoardKills(string board, bool intoWater)
     {
-        LevelManager lm = StartDuel(board: board);
+        LevelManager lm = StartDuel(board: board, unit: "IceGolem2");
+        MapRenderer map = lm.GetComponent<MapRenderer>();
+        if (!intoWater)
+        {
+            // Two steps reach no edge beside the enemy: the pusher closes in on a first turn.
+            Use("q", Enumerable.Range(0, 16).First(h => Hex(h).type == "Plain" && map.CalculateDistanceFromOrigin(h, Unit(lm, 0).myHex) == 2
+                && map.CalculateDistanceFromOrigin(h, Unit(lm, 1).myHex) == 2));
+            Skip(2);
+        }
 
         PushEnemy(lm, beyond => intoWater ? beyond >= 0 && Hex(beyond).type == "Water" : beyond < 0);
 
@@ -82,7 +97,7 @@ public class FightRulesTests
         LevelManager lm = StartFight(() =>
         {
             UseBoard(Plain);
-            GM.key_Data.upgrades[2 * 13 + 3] = true;
+            GM.key_Data.upgrades[3 * 13 + 3] = true;
             GM.primalsToFetch = new List<primalToSpawn> { new primalToSpawn(0, "Moth", 0, true, false), new primalToSpawn(1, "IceGolem", 0, true, false) };
         });
         ClickHex(lm.GetComponent<MapRenderer>().spawnHexes0[0]);

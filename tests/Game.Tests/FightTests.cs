@@ -32,22 +32,50 @@ public class FightTests
 
     internal const string Plain = "1111111111111111";
 
-    /// <summary>A versus match on a small board: team 0 Moth (acts first) against team 1 IceGolem.</summary>
-    internal static LevelManager StartDuel(bool ai = false, int enemyHealth = 0, string board = Plain, int health = 0, string biome = "desert")
+    /// <summary>
+    /// A versus match on a small board: team 0's unit (Moth, acting first) against team 1's
+    /// (IceGolem), with an ally of team 0 placed last when one is named.
+    /// </summary>
+    internal static LevelManager StartDuel(bool ai = false, int enemyHealth = 0, string board = Plain, int health = 0, string biome = "desert",
+        string unit = "Moth", string enemy = "IceGolem", string ally = null)
     {
         LevelManager lm = StartFight(() =>
         {
             UseBoard(board, biome);
             GM.key_Data.aiPlaying = ai;
-            GM.primalsToFetch = new List<primalToSpawn> { new primalToSpawn(0, "Moth", health, health == 0, false), new primalToSpawn(1, "IceGolem", enemyHealth, enemyHealth == 0, false) };
+            GM.key_Data.seenToken = true;
+            GM.primalsToFetch = new List<primalToSpawn> { new primalToSpawn(0, unit, health, health == 0, false), new primalToSpawn(1, enemy, enemyHealth, enemyHealth == 0, false) };
+            if (ally != null) GM.primalsToFetch.Add(new primalToSpawn(0, ally, 0, true, false));
         });
         MapRenderer map = lm.GetComponent<MapRenderer>();
         ClickHex(map.spawnHexes0[0]);
         Session.Run(1f);
         if (!ai) ClickHex(map.spawnHexes1[0]);
-        Session.Run(2f);
+        Session.Run(1f);
+        if (ally != null) ClickHex(map.spawnHexes0[0]);
+        Session.Run(1f);
         return lm;
     }
+
+    /// <summary>The acting unit uses the ability on that key on a hex.</summary>
+    internal static void Use(string key, int hex, float seconds = 3f)
+    {
+        Session.Key("<Keyboard>/" + key);
+        ClickHex(hex);
+        Session.Run(seconds);
+    }
+
+    /// <summary>The sides skip that many turns.</summary>
+    internal static void Skip(int turns)
+    {
+        for (int i = 0; i < turns; i++)
+        {
+            Session.Key("<Keyboard>/space");
+            Session.Run(2f);
+        }
+    }
+
+    internal static MovePrimal Named(LevelManager lm, string name) => lm.primalsOnBoardList.First(p => p.primalName == name).primalObj.GetComponent<MovePrimal>();
 
     internal static hexScript Hex(int id) => Object.FindObjectsOfType<hexScript>().First(h => h.hexId == id);
 
@@ -361,7 +389,7 @@ public class FightTests
     }
 
     [Fact]
-    public void ARangedSpellSpendsManaAndHitsFromAfar()
+    public void ARangedLineSpendsManaHitsFromAfarAndLeavesAPierceBadge()
     {
         LevelManager lm = StartDuel();
         MovePrimal moth = Unit(lm, 0), golem = Unit(lm, 1);
@@ -380,6 +408,12 @@ public class FightTests
         Assert.InRange(golem.currenthp, golem.maxhp - (spell.e_damageMax - 1), golem.maxhp - spell.e_damage);
         Assert.Equal(0, lm.player0Mana[spell.mana_type]);
         Assert.Equal(1, lm.listPointer);
+        OrderbarTokenHandler slot = lm.barScr.tokenHandlers[0];
+        Assert.Equal("IceGolem", lm.barScr.listOfContents[0].primalName);
+        Assert.True(slot.allTokensObj.activeSelf);
+        Assert.True(slot.tokenObjs[0].activeSelf);
+        Assert.Equal(slot.tokenSprs[9], slot.tokenObjs[0].GetComponent<SpriteRenderer>().sprite);
+        Assert.False(slot.tokenObjs[1].activeSelf);
         Assert.Empty(Session.errors);
     }
 
@@ -467,12 +501,10 @@ public class FightTests
         Assert.Equal("01:02:05", clock.timerText.text);
     }
 
-    /// <summary>Team 0's next hit (punch, E) carries these tokens: fire, taunt, stun, speed, weaken, block.</summary>
-    internal static void PunchWithTokens(LevelManager lm, params int[] tokens)
+    /// <summary>Moth2 flies next to the enemy and sets it on fire (E).</summary>
+    internal static void SetEnemyOnFire(LevelManager lm)
     {
-        GM.key_Data.seenToken = true;
         WalkNextToEnemy(lm);
-        Unit(lm, 0).abilityAttack1.tokens = tokens;
         Session.Key("<Keyboard>/e");
         ClickHex(Unit(lm, 1).myHex);
     }
@@ -484,8 +516,8 @@ public class FightTests
     {
         LevelManager lm = StartStoryFight(null, () =>
         {
-            GM.key_Data.upgrades[2 * 13 + 3] = true;
-            GM.key_Data.buffs = new List<buff> { buff.fireBoon1 };
+            GM.key_Data.upgrades[3 * 13 + 3] = true;
+            GM.key_Data.buffs = new List<buff> { buff.fireBoon1, buff.fireStarter };
             GM.key_Data.overload[0] = 1;
         }, new primalToSpawn(1, "IceGolem", 60, true, false));
         ability punch = Unit(lm, 0).abilityAttack1, enemyPunch = Unit(lm, 1).abilityAttack1;
@@ -493,6 +525,7 @@ public class FightTests
         Assert.Equal((4, 8), (punch.e_damage, punch.e_damageMax));
         Assert.Equal((4, 8), (enemyPunch.e_damage, enemyPunch.e_damageMax));
         Assert.Equal(2, lm.player0Mana[0]);
+        Assert.Equal(1, OnBoard(lm, 1).tokens[0]);
         Assert.False(lm.GetComponent<BuffsManager>().manaSeals[0].activeSelf);
         Assert.Empty(Session.errors);
     }
@@ -500,10 +533,10 @@ public class FightTests
     [Fact]
     public void FireBurnsTheUnitAtTheStartOfItsTurn()
     {
-        LevelManager lm = StartDuel();
+        LevelManager lm = StartDuel(unit: "Moth2");
         MovePrimal golem = Unit(lm, 1);
 
-        PunchWithTokens(lm, 1, 0, 0, 0, 0, 0);
+        SetEnemyOnFire(lm);
         Session.Run(0.5f);
         int punched = golem.currenthp;
         Assert.Equal(1, OnBoard(lm, 1).tokens[0]);
@@ -579,37 +612,26 @@ public class FightTests
     [Fact]
     public void AFreezingSpellTurnsTheWholeLakeToIce()
     {
-        LevelManager lm = StartDuel(board: LakeBoard);
+        LevelManager lm = StartDuel(board: LakeBoard, unit: "IceGolem");
         MapRenderer map = lm.GetComponent<MapRenderer>();
-        MovePrimal moth = Unit(lm, 0);
-        int near = Enumerable.Range(0, 16).First(h => Hex(h).type == "Plain" && map.IsAdjacent(h, moth.myHex));
-        Session.Key("<Keyboard>/q");
-        ClickHex(near);
-        Session.Run(3f);
-        ability spell = moth.abilityAttack2;
-        spell.e_spellType = new SpellTypeIDField { value = "FreezeLake" };
-        spell.t_type = new HexTypeIDField { value = "Water" };
-        spell.e_damage = spell.e_damageMax = 0;
-        int target = Middle.OrderBy(h => map.CalculateDistanceFromOrigin(moth.myHex, h)).First();
+        MovePrimal golem = Unit(lm, 0);
+        Skip(2);
 
-        Session.Key("<Keyboard>/r");
-        ClickHex(target);
-        Session.Run(3f);
+        Use("w", Middle.OrderBy(h => map.CalculateDistanceFromOrigin(golem.myHex, h)).First());
 
         Assert.All(Middle, h => Assert.Equal((true, "Plain", hexType.plain), (Hex(h).isIce, Hex(h).type, map.blockArray[h])));
-        Assert.Equal(1, lm.listPointer);
+        Assert.Equal(0, lm.player0Mana[golem.abilityMove2.mana_type]);
+        Assert.Equal((0, "attackAction"), (lm.listPointer, GM.gamestate));
         Assert.Empty(Session.errors);
     }
 
     [Fact]
     public void AWalkThatBreaksTheGroundDrainsTheLakeItOpens()
     {
-        LevelManager lm = StartDuel(board: LakeBoard);
+        LevelManager lm = StartDuel(board: LakeBoard, unit: "IceGolem2");
         MapRenderer map = lm.GetComponent<MapRenderer>();
-        MovePrimal moth = Unit(lm, 0);
-        int start = moth.myHex;
+        int start = Unit(lm, 0).myHex;
         Assert.Contains(Middle, h => map.IsAdjacent(start, h));
-        moth.abilityMove1.e_hexInteraction = "destroy";
 
         Session.Key("<Keyboard>/q");
         ClickHex(Enumerable.Range(0, 16).First(h => Hex(h).type == "Plain" && map.IsAdjacent(h, start)));
@@ -644,22 +666,6 @@ public class FightTests
     }
 
     [Fact]
-    public void ATokenOnAUnitShowsAsABadgeOnItsBarSlot()
-    {
-        LevelManager lm = StartDuel();
-
-        PunchWithTokens(lm, 0, 0, 0, 0, -1, 0);
-        Session.Run(3f);
-
-        OrderbarTokenHandler slot = lm.barScr.tokenHandlers[0];
-        Assert.Equal("IceGolem", lm.barScr.listOfContents[0].primalName);
-        Assert.True(slot.allTokensObj.activeSelf);
-        Assert.True(slot.tokenObjs[0].activeSelf);
-        Assert.Equal(slot.tokenSprs[7], slot.tokenObjs[0].GetComponent<SpriteRenderer>().sprite);
-        Assert.False(slot.tokenObjs[1].activeSelf);
-    }
-
-    [Fact]
     public void HoveringAnAbilityShowsTheActingUnitsValues()
     {
         LevelManager lm = StartDuel();
@@ -675,7 +681,7 @@ public class FightTests
         Session.Run(2f);
         texts.ShowAbility(7);
         Assert.True(texts.Popup[1].activeSelf);
-        Assert.StartsWith("5-9", texts.TextObj[1].GetComponent<TMPro.TextMeshProUGUI>().text);
+        Assert.StartsWith("4-7", texts.TextObj[1].GetComponent<TMPro.TextMeshProUGUI>().text);
         Assert.Empty(Session.errors);
     }
 
@@ -714,26 +720,24 @@ public class FightTests
         return hex == null ? -1 : hex.hexId;
     }
 
-    /// <summary>Team 0 walks next to the enemy on a hex from which a push sends it onto a hex the test wants, then punches with a push.</summary>
+    /// <summary>
+    /// Team 0's IceGolem2 walks next to the enemy on a hex from which a push sends it onto a hex the
+    /// test wants, then slams it (R, a push).
+    /// </summary>
     internal static void PushEnemy(LevelManager lm, System.Func<int, bool> onto)
     {
         MapRenderer map = lm.GetComponent<MapRenderer>();
-        MovePrimal moth = Unit(lm, 0), golem = Unit(lm, 1);
+        MovePrimal pusher = Unit(lm, 0), golem = Unit(lm, 1);
         int dest = Enumerable.Range(0, map.gridSize * map.gridSize).First(h => map.IsAdjacent(h, golem.myHex) && Hex(h).type == "Plain"
-            && map.CalculateDistanceFromOrigin(moth.myHex, h) <= moth.abilityMove1.t_range && onto(Beyond(h, golem.myHex)));
-        Session.Key("<Keyboard>/q");
-        ClickHex(dest);
-        Session.Run(3f);
-        moth.abilityAttack1.e_isPush = true;
-        Session.Key("<Keyboard>/e");
-        ClickHex(golem.myHex);
-        Session.Run(4f);
+            && map.CalculateDistanceFromOrigin(pusher.myHex, h) <= pusher.abilityMove1.t_range && onto(Beyond(h, golem.myHex)));
+        Use("q", dest);
+        Use("r", golem.myHex, 4f);
     }
 
     [Fact]
     public void APushSlidesTheEnemyOneHexAway()
     {
-        LevelManager lm = StartDuel();
+        LevelManager lm = StartDuel(unit: "IceGolem2");
         MovePrimal golem = Unit(lm, 1);
         // The enemy first walks off its corner, so there is ground beyond it.
         Session.Key("<Keyboard>/space");
