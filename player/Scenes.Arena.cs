@@ -42,9 +42,10 @@ public static partial class Scenes
             p.keywords = new[] { "keyword_range", "keyword_damage", "keyword_shield", "keyword_mana", "keyword_melee", "keyword_boss" };
             p.primalInfoPanels = System.Array.ConvertAll(arenaRoster, name => new primalInfoPanel { name = name, obj = Inactive("Panel_" + name, p.transform) });
             p.additionalInfo = Inactive("AdditionalInfo", p.transform);
+            p.tokenHandlers = Fight.AbilityTokens(p.additionalInfo.transform);
             p.gameObject.SetActive(false);
         }, sizes: new Dictionary<string, int> { { "infoTitle", 4 }, { "infoText", 4 }, { "infoIcon", 4 }, { "manaCrystals", 20 },
-            { "netManaObjects", 4 }, { "hpText", 3 }, { "tokenHandlers", 4 }, { "currencies", 2 } });
+            { "netManaObjects", 4 }, { "hpText", 3 }, { "currencies", 2 } });
         manager.primalInfoCanvas = info.gameObject;
 
         // The skirmish builder's canvas, off until the title's skirmish button opens it.

@@ -7,6 +7,7 @@
 // effects) are built here with the children their scripts use, and their animators carry the
 // states and the animation events the clips would send.
 using System.Collections.Generic;
+using System.Linq;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
@@ -48,7 +49,7 @@ public static partial class Scenes
         Register(levelManagerObj.AddComponent<MapRenderer>(), null, "levelManager");
         Register(levelManagerObj.AddComponent<BuffsManager>(), new Dictionary<string, int> { { "manaSeals", 10 } });
         Register(levelManagerObj.AddComponent<AI>());
-        Register(levelManagerObj.AddComponent<TextManager>(), new Dictionary<string, int> { { "Popup", 10 }, { "TitleObj", 10 }, { "TextObj", 10 }, { "tokenHandlers", 10 } });
+        Register(levelManagerObj.AddComponent<TextManager>(), new Dictionary<string, int> { { "TitleObj", 10 }, { "TextObj", 10 } });
         AddTo<LevelManager>(levelManagerObj, setup: lm =>
         {
             GameObject go = lm.gameObject;
@@ -84,6 +85,9 @@ public static partial class Scenes
             TextManager text = go.GetComponent<TextManager>();
             text.keywords = new string[12];
             for (int i = 0; i < text.keywords.Length; i++) text.keywords[i] = "keyword_" + i;
+            // The ability pop-ups (team 0's on the left, team 1's on the right, then two side panels); the first two hold the ability's token badges.
+            text.Popup = Inactive("Popup", go.transform, 4);
+            text.tokenHandlers = new[] { Fight.TokenHandler("AbilityTokens", text.Popup[0].transform, typeof(Image)), Fight.TokenHandler("AbilityTokens", text.Popup[1].transform, typeof(Image)) };
 
             // The panels, overlays and tutorial steps the code opens start hidden.
             Transform ui = go.transform;
@@ -203,8 +207,9 @@ public static partial class Scenes
             foreach (primalInfoPanel panel in panels) panel.obj = Inactive("Panel_" + panel.name, p.transform);
             p.primalInfoPanels = panels.ToArray();
             p.additionalInfo = Inactive("AdditionalInfo", p.transform);
+            p.tokenHandlers = Fight.AbilityTokens(p.additionalInfo.transform);
         }, sizes: new Dictionary<string, int> { { "infoTitle", 4 }, { "infoText", 4 }, { "infoIcon", 4 }, { "manaCrystals", 20 },
-            { "netManaObjects", 4 }, { "hpText", 3 }, { "tokenHandlers", 4 } }, skip: "fManagerObj").gameObject;
+            { "netManaObjects", 4 }, { "hpText", 3 } }, skip: "fManagerObj").gameObject;
         levelManager.primalInfoCanvas = primalInfo;
         // The team panel (story); Flight's manager is not in this scene.
         GameObject equipmentPanel = Inactive("EquipmentPanel", null);
@@ -296,8 +301,11 @@ public static partial class Scenes
         internal static AnimationEvent Event(float time, string function, int parameter) =>
             new AnimationEvent { time = time, functionName = function, intParameter = parameter, hasIntParameter = true };
 
-        /// <summary>The token badges of a unit or a bar slot: six icons and their tooltip.</summary>
-        internal static OrderbarTokenHandler TokenHandler(string name, Transform parent)
+        /// <summary>
+        /// The token badges of a unit or a bar slot: six icons and their tooltip. icon is the slots'
+        /// component: SpriteRenderer by default, Image on a UI panel (then the icon child is drawn).
+        /// </summary>
+        internal static OrderbarTokenHandler TokenHandler(string name, Transform parent, System.Type icon = null)
         {
             GameObject go = Wiring.Make(name, parent);
             OrderbarTokenHandler handler = go.AddComponent<OrderbarTokenHandler>();
@@ -308,16 +316,14 @@ public static partial class Scenes
             handler.tokenObjs2 = new GameObject[6];
             for (int i = 0; i < 6; i++)
             {
-                GameObject token = Wiring.Make("Token" + i, handler.allTokensObj.transform);
-                token.AddComponent<SpriteRenderer>();
-                handler.tokenObjs[i] = token;
-                GameObject token2 = Wiring.Make("TokenImage" + i, handler.allTokensObj.transform);
-                token2.AddComponent<Image>();
-                handler.tokenObjs2[i] = token2;
+                handler.tokenObjs[i] = Child("Token" + i, handler.allTokensObj.transform, icon ?? typeof(SpriteRenderer));
+                handler.tokenObjs2[i] = Child("TokenImage" + i, handler.tokenObjs[i].transform, typeof(Image));
             }
             handler.tokenSprs = new Sprite[10];
             for (int i = 0; i < 10; i++) handler.tokenSprs[i] = new Sprite { name = "token_" + i };
+            // The tooltip opens when the pointer enters a token.
             handler.panelDesc = Wiring.Make("Panel", go.transform);
+            handler.panelDesc.SetActive(false);
             handler.title = Wiring.Make("Title", handler.panelDesc.transform).AddComponent<TextMeshProUGUI>();
             handler.description = Wiring.Make("Description", handler.panelDesc.transform).AddComponent<TextMeshProUGUI>();
             return handler;
@@ -341,6 +347,10 @@ public static partial class Scenes
             bar.primalParent = owner;
             return bar;
         }
+
+        /// <summary>The token badges of a UI panel's four ability slots: a handler a slot, its icons UI images.</summary>
+        internal static OrderbarTokenHandler[] AbilityTokens(Transform parent) =>
+            Enumerable.Range(0, 4).Select(i => TokenHandler("AbilityTokens" + i, parent, typeof(Image))).ToArray();
 
         internal static GameObject Child(string name, Transform parent, params System.Type[] components)
         {

@@ -148,6 +148,7 @@ public static partial class Scenes
             p.buffsInOrder = buffsInOrder;
             p.buffInfoPanels = buffsInOrder.Select(b => Inactive("Panel_" + b, p.transform)).ToArray();
             p.additionalInfo = Inactive("AdditionalInfo", p.transform);
+            p.tokenHandlers = Fight.AbilityTokens(p.additionalInfo.transform);
             p.finishTradingButton = Inactive("FinishTrading", p.transform);
             p.merchantObj = Inactive("Merchant", p.transform);
             // The sold-out marks show on a slot once it is bought.
@@ -155,7 +156,7 @@ public static partial class Scenes
             p.gameObject.SetActive(false);
         }, sizes: new Dictionary<string, int> { { "infoTitle", 4 }, { "infoText", 4 }, { "infoIcon", 4 }, { "manaCrystals", 20 },
             { "netManaObjects", 4 }, { "borderObjects", 3 }, { "borderIntractObjects", 3 }, { "priceObjects", 3 },
-            { "priceBackdropObjects", 3 }, { "priceBackdropObjectsD", 2 }, { "hpText", 3 }, { "tokenHandlers", 4 }, { "currencies", 2 },
+            { "priceBackdropObjects", 3 }, { "priceBackdropObjectsD", 2 }, { "hpText", 3 }, { "currencies", 2 },
             { "merchantSpr", 5 } });
         flight.PrimalInfoGo = primalInfo.gameObject;
 
@@ -191,9 +192,10 @@ public static partial class Scenes
                 return icon;
             }).ToArray());
             SetPrivate(c, "starHoverPanel", Inactive("StarHoverPanel", main.transform));
+            SetPrivate(c, "tokenHandlers", Fight.AbilityTokens(main.transform));
         }, sizes: new Dictionary<string, int> { { "ribbonObjs", 4 }, { "ribbonTextObjs", 4 }, { "infoTitle", 4 }, { "infoText", 4 },
             { "infoIcon", 4 }, { "manaCrystals", 20 }, { "netManaObjects", 4 }, { "primalStars", 5 }, { "primalStats", 6 },
-            { "primalStarsSprs", 6 }, { "primalPortraitSprs", 50 }, { "tokenHandlers", 4 } }, skip: skip);
+            { "primalStarsSprs", 6 }, { "primalPortraitSprs", 50 } }, skip: skip);
     }
 
     static FlightManager.primalRecruitBase[] Pools(params string[][] names) =>

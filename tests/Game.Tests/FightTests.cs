@@ -491,6 +491,24 @@ public class FightTests
     }
 
     [Fact]
+    public void HoveringATokenOnAUnitsInfoShowsItsTooltip()
+    {
+        LevelManager lm = StartDuel();
+        Hex(Unit(lm, 1).myHex).HoverStart();
+        InputAction.Press("<Mouse>/rightButton");
+        Session.Run(0.1f);
+        // IceGolem's third ability weakens: the token is the first of that ability's badges.
+        OrderbarTokenHandler frostFist = lm.primalInfoCanvas.GetComponent<PrimalInfo>().tokenHandlers[2];
+        frostFist.OnHoverEnter(0);
+        bool shown = frostFist.panelDesc.activeInHierarchy;
+        InputAction.Release("<Mouse>/rightButton");
+        Session.Run(0.1f);
+
+        Assert.True(shown);
+        Assert.Empty(Session.errors);
+    }
+
+    [Fact]
     public void AUnitThatDiesOnTheFirstHexFreesIt()
     {
         LevelManager lm = StartDuel(health: 1);
