@@ -39,7 +39,7 @@ public static partial class Scenes
         // The primal info panel the right mouse button shows; off until shown.
         PrimalInfo info = Add<PrimalInfo>("PrimalInfoCanvas", "PrimalInfo", setup: p =>
         {
-            p.keywords = new[] { "keyword_range", "keyword_damage", "keyword_shield", "keyword_mana", "keyword_melee", "keyword_boss" };
+            p.keywords = new[] { "keywords_0", "keywords_1", "keywords_2", "keywords_3", "keywords_4", "keywords_5" };
             p.primalInfoPanels = System.Array.ConvertAll(arenaRoster, name => new primalInfoPanel { name = name, obj = Inactive("Panel_" + name, p.transform) });
             p.additionalInfo = Inactive("AdditionalInfo", p.transform);
             p.gameObject.SetActive(false);

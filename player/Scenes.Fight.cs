@@ -83,7 +83,7 @@ public static partial class Scenes
 
             TextManager text = go.GetComponent<TextManager>();
             text.keywords = new string[12];
-            for (int i = 0; i < text.keywords.Length; i++) text.keywords[i] = "keyword_" + i;
+            for (int i = 0; i < text.keywords.Length; i++) text.keywords[i] = "keywords_" + i;
 
             // The panels, overlays and tutorial steps the code opens start hidden.
             Transform ui = go.transform;
@@ -196,7 +196,7 @@ public static partial class Scenes
         // The info panel a right click on a unit or bush shows: one panel per primal and per bush.
         primalInfo = Add<PrimalInfo>("PrimalInfo", "PrimalInfo", setup: p =>
         {
-            p.keywords = new[] { "keyword_range", "keyword_damage", "keyword_shield", "keyword_mana", "keyword_melee", "keyword_boss" };
+            p.keywords = new[] { "keywords_0", "keywords_1", "keywords_2", "keywords_3", "keywords_4", "keywords_5" };
             var panels = new List<primalInfoPanel>();
             foreach (primalInfo info in Wiring.Asset<PrimalsSO>().primalsInfo) panels.Add(new primalInfoPanel { name = info.primalName });
             foreach (string bush in new[] { "FireBlockade", "NatureBlockade", "ArcanaBlockade", "DesertBlockade", "IceBlockade" }) panels.Add(new primalInfoPanel { name = bush });

@@ -142,7 +142,7 @@ public static partial class Scenes
             p.fManagerObj = flight.gameObject;
             p.distance = 177;
             p.rerollPriceBase = 25;
-            p.keywords = new[] { "keyword_range", "keyword_damage", "keyword_shield", "keyword_mana", "keyword_melee", "keyword_boss" };
+            p.keywords = new[] { "keywords_0", "keywords_1", "keywords_2", "keywords_3", "keywords_4", "keywords_5" };
             p.primalInfoPanels = Wiring.Asset<PrimalsSO>().primalsInfo
                 .Select(info => new primalInfoPanel { name = info.primalName, obj = Inactive("Panel_" + info.primalName, p.transform) }).ToArray();
             p.buffsInOrder = buffsInOrder;

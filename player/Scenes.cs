@@ -33,7 +33,8 @@ public static partial class Scenes
 
     /// <summary>
     /// Makes the engine build scenes from here, makes the save folder (the engine's persistent data
-    /// folder exists before any script runs) and reads the locales; call once at start.
+    /// folder exists before any script runs) and reads the locales with their string tables; call
+    /// once at start.
     /// </summary>
     public static void Register()
     {
@@ -46,6 +47,16 @@ public static partial class Scenes
                 LocalizationSettings.AvailableLocales.Locales.Add(new Locale(code));
             }
             LocalizationSettings.SelectedLocale = LocalizationSettings.AvailableLocales.Locales[0];
+            foreach (var locale in Wiring.Read<Dictionary<string, Dictionary<string, Dictionary<string, string>>>>("strings.json"))
+            {
+                foreach (var table in locale.Value)
+                {
+                    foreach (var entry in table.Value)
+                    {
+                        LocalizationSettings.StringDatabase.GetOrAddTable(locale.Key, table.Key).AddEntry(entry.Key, entry.Value);
+                    }
+                }
+            }
         }
     }
 

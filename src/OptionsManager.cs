@@ -531,6 +531,7 @@ public class OptionsManager : MonoBehaviour
     {
         AudioManager.instance.PlaySound("button_sound");
         ChangeLocaleCode(id);
+        saveSettingsOnExit = true;
     }
 
     bool isLanguageBeingChanged;

@@ -1,8 +1,8 @@
 using System;
+using System.Collections.Generic;
 using System.Reflection;
 using TMPro;
 using UnityEngine;
-using UnityEngine.Localization.Settings;
 using UnityEngine.UI;
 using Xunit;
 
@@ -253,17 +253,16 @@ public class BaseTests
     [Fact]
     public void ChangingTheLanguageInTheHubRewritesTheQuests()
     {
-        LocalizationSettings.StringDatabase.GetOrAddTable("en", "BasicWords_Table").AddEntry("quest0", "Win a run");
-        LocalizationSettings.StringDatabase.GetOrAddTable("fr", "BasicWords_Table").AddEntry("quest0", "Gagner une partie");
+        var strings = Wiring.Read<Dictionary<string, Dictionary<string, Dictionary<string, string>>>>("strings.json");
         EnterBase();
         TextMeshProUGUI quest = Field<TextMeshProUGUI[]>(Session.Find<QuestManager>(), "questTexts")[0];
-        Assert.Equal("Win a run", quest.text);
+        Assert.Equal(strings["en"]["BasicWords_Table"]["quest0"], quest.text);
 
         Session.Key("<Keyboard>/escape");
         OptionsManager.instance.ChangeLocale(1);
         Session.Run(0.1f);
 
-        Assert.Equal("Gagner une partie", quest.text);
+        Assert.Equal(strings["fr"]["BasicWords_Table"]["quest0"], quest.text);
         Assert.Empty(Session.errors);
     }
 }

@@ -705,7 +705,7 @@ public class FightTests
 
         texts.ShowAbility(2);
         Assert.True(texts.Popup[0].activeSelf);
-        Assert.StartsWith("3-6", texts.TextObj[0].GetComponent<TMPro.TextMeshProUGUI>().text);
+        Assert.Contains("3-6", texts.TextObj[0].GetComponent<TMPro.TextMeshProUGUI>().text);
         texts.HideAbility();
         Assert.False(texts.Popup[0].activeSelf);
 
@@ -713,7 +713,7 @@ public class FightTests
         Session.Run(2f);
         texts.ShowAbility(7);
         Assert.True(texts.Popup[1].activeSelf);
-        Assert.StartsWith("4-7", texts.TextObj[1].GetComponent<TMPro.TextMeshProUGUI>().text);
+        Assert.Contains("4-7", texts.TextObj[1].GetComponent<TMPro.TextMeshProUGUI>().text);
         Assert.Empty(Session.errors);
     }
 

@@ -37,14 +37,17 @@ public class MenuTests
     }
 
     [Fact]
-    public void LanguageButtonSelectsTheLocale()
+    public void LanguageChosenInTheOptionsIsKeptForTheNextLaunch()
     {
-        Session.Launch();
+        string folder = Session.Launch();
+        Session.Key("<Keyboard>/escape");
 
         OptionsManager.instance.ChangeLocale(1);
         Session.Run(0.1f);
+        Session.Key("<Keyboard>/escape");
 
         Assert.Equal("fr", LocalizationSettings.SelectedLocale.Identifier);
+        Session.Launch(saveFolder: folder);
         Assert.Equal(1, GM.key_Data.locale_ID);
     }
 
