@@ -505,6 +505,7 @@ public class FightTests
         Session.Run(0.1f);
 
         Assert.True(shown);
+        Assert.Equal("Weaken", frostFist.title.text);
         Assert.Empty(Session.errors);
     }
 

@@ -63,6 +63,8 @@ public static class Session
         Application.persistentDataPath = saveFolder ?? Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
         Application.dataPath = Application.persistentDataPath;
         Scenes.Register();
+        // A launch starts in the first language until the save says otherwise.
+        UnityEngine.Localization.Settings.LocalizationSettings.SelectedLocale = UnityEngine.Localization.Settings.LocalizationSettings.AvailableLocales.Locales[0];
     }
 
     /// <summary>Lets time pass, in frames of 20 ms.</summary>
