@@ -212,28 +212,7 @@ public static partial class Scenes
             { "netManaObjects", 4 }, { "hpText", 3 } }, skip: "fManagerObj").gameObject;
         levelManager.primalInfoCanvas = primalInfo;
         // The team panel (story); Flight's manager is not in this scene.
-        GameObject equipmentPanel = Inactive("EquipmentPanel", null);
-        equipment = Add<EquipmentManager>("Equipment", "Equipment", setup: e =>
-        {
-            var slots = new GameObject[8];
-            var hpBars = new GameObject[8];
-            var leave = new GameObject[8];
-            var buffSlots = new GameObject[8];
-            for (int i = 0; i < 8; i++)
-            {
-                slots[i] = Wiring.Placeholder("PrimalSlot" + i, equipmentPanel.transform);
-                hpBars[i] = Wiring.Placeholder("HpBar" + i, equipmentPanel.transform);
-                Register(hpBars[i].AddComponent<HP_Equipment>());
-                leave[i] = Wiring.Placeholder("LeaveButton" + i, equipmentPanel.transform);
-                buffSlots[i] = Wiring.Placeholder("BuffSlot" + i, equipmentPanel.transform);
-            }
-            SetPrivate(e, "equipmentMainObj", equipmentPanel);
-            SetPrivate(e, "primalSlots", slots);
-            SetPrivate(e, "hpBars", hpBars);
-            SetPrivate(e, "leaveButtons", leave);
-            SetPrivate(e, "buffSlots", buffSlots);
-            SetPrivate(e, "excessPrimalText", Inactive("ExcessPrimalText", equipmentPanel.transform));
-        }, skip: "fManager").gameObject;
+        equipment = EquipmentPanel(skip: "fManager").gameObject;
         levelManager.equipment = equipment;
         primalInfo.GetComponent<PrimalInfo>().equipment = equipment;
         CodexPanel(equipment, "upgrades", "eventManager", "boonStart");

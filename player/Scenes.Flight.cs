@@ -109,27 +109,7 @@ public static partial class Scenes
             v.gameObject.SetActive(false);
         }, sizes: new Dictionary<string, int> { { "icons", 3 }, { "sprites", 2 }, { "glowSprs", 2 }, { "fireworkPlacements", 2 } });
 
-        GameObject equipmentPanel = Inactive("EquipmentPanel", null);
-        EquipmentManager equipment = Add<EquipmentManager>("Equipment", "Equipment", setup: e =>
-        {
-            e.rocksObj = rocks;
-            var slots = new GameObject[8];
-            var bars = new GameObject[8];
-            var leave = new GameObject[8];
-            for (int i = 0; i < 8; i++)
-            {
-                slots[i] = Wiring.Placeholder("PrimalSlot" + i, equipmentPanel.transform);
-                bars[i] = Wiring.Placeholder("HpBar" + i, equipmentPanel.transform);
-                Register(bars[i].AddComponent<HP_Equipment>());
-                leave[i] = Wiring.Placeholder("LeaveButton" + i, equipmentPanel.transform);
-            }
-            SetPrivate(e, "equipmentMainObj", equipmentPanel);
-            SetPrivate(e, "primalSlots", slots);
-            SetPrivate(e, "hpBars", bars);
-            SetPrivate(e, "leaveButtons", leave);
-            SetPrivate(e, "excessPrimalText", Inactive("ExcessPrimalText", equipmentPanel.transform));
-            SetPrivate(e, "buffSlots", Enumerable.Range(0, 8).Select(i => Wiring.Placeholder("BuffSlot" + i, equipmentPanel.transform)).ToArray());
-        });
+        EquipmentManager equipment = EquipmentPanel(e => e.rocksObj = rocks);
         flight.equipmentObj = equipment.gameObject;
 
         Add<BuffsManager>("BuffsManager", setup: b => b.isFlight = true);
@@ -171,6 +151,37 @@ public static partial class Scenes
             { "buffIconsSpr", buffsInOrder.Length }, { "buffStarsSpr", 4 }, { "buffBordersSpr", 3 } });
 
         CodexPanel(equipment.gameObject, "upgrades", "eventManager");
+    }
+
+    /// <summary>
+    /// The team panel (tag Equipment): eight primal slots, each with its HP bar, leave button and
+    /// boon slot, and the text shown past seven primals. skip names the fields this scene has nothing for.
+    /// </summary>
+    static EquipmentManager EquipmentPanel(Action<EquipmentManager> setup = null, params string[] skip)
+    {
+        GameObject panel = Inactive("EquipmentPanel", null);
+        return Add<EquipmentManager>("Equipment", "Equipment", setup: e =>
+        {
+            setup?.Invoke(e);
+            var slots = new GameObject[8];
+            var hpBars = new GameObject[8];
+            var leave = new GameObject[8];
+            var buffSlots = new GameObject[8];
+            for (int i = 0; i < 8; i++)
+            {
+                slots[i] = Wiring.Placeholder("PrimalSlot" + i, panel.transform);
+                hpBars[i] = Wiring.Placeholder("HpBar" + i, panel.transform);
+                Register(hpBars[i].AddComponent<HP_Equipment>());
+                leave[i] = Wiring.Placeholder("LeaveButton" + i, panel.transform);
+                buffSlots[i] = Wiring.Placeholder("BuffSlot" + i, panel.transform);
+            }
+            SetPrivate(e, "equipmentMainObj", panel);
+            SetPrivate(e, "primalSlots", slots);
+            SetPrivate(e, "hpBars", hpBars);
+            SetPrivate(e, "leaveButtons", leave);
+            SetPrivate(e, "buffSlots", buffSlots);
+            SetPrivate(e, "excessPrimalText", Inactive("ExcessPrimalText", panel.transform));
+        }, skip: skip);
     }
 
     /// <summary>
