@@ -68,6 +68,26 @@ public class FightRulesTests
         Assert.Empty(Session.errors);
     }
 
+    [Fact]
+    public void DevouringAnAllyTauntsInAStoryFight()
+    {
+        LevelManager lm = StartStoryFight(null, () => GM.primalsToFetch.Insert(1, new primalToSpawn(0, "IceGolem2", 60, true, false)), new primalToSpawn(1, "IceGolem", 60, true, false));
+        MapRenderer map = lm.GetComponent<MapRenderer>();
+        MovePrimal golem = Named(lm, "IceGolem2");
+        ClickHex(map.spawnHexes0.First(h => Hex(h).type == "Plain" && map.IsAdjacent(h, golem.myHex)));
+        for (int i = 0; i < 3 && lm.primalsOnBoardList[lm.listPointer].primalName != "IceGolem2"; i++)
+        {
+            Skip(1);
+            WaitForTurn(lm);
+        }
+
+        Use("e", Named(lm, "Moth").myHex);
+
+        Assert.DoesNotContain(lm.primalsOnBoardList, p => p.primalName == "Moth");
+        Assert.Equal(1, lm.primalsOnBoardList.Single(p => p.primalName == "IceGolem2").tokens[1]);
+        Assert.Empty(Session.errors);
+    }
+
     [Theory]
     [InlineData(Plain, false)]
     [InlineData("3333311331133333", true)] // the middle is an island in a lake

@@ -493,19 +493,19 @@ public class FightTests
     [Fact]
     public void HoveringATokenOnAUnitsInfoShowsItsTooltip()
     {
-        LevelManager lm = StartDuel();
+        LevelManager lm = StartDuel(unit: "IceGolem", enemy: "Moth");
         Hex(Unit(lm, 1).myHex).HoverStart();
         InputAction.Press("<Mouse>/rightButton");
         Session.Run(0.1f);
-        // IceGolem's third ability weakens: the token is the first of that ability's badges.
-        OrderbarTokenHandler frostFist = lm.primalInfoCanvas.GetComponent<PrimalInfo>().tokenHandlers[2];
-        frostFist.OnHoverEnter(0);
-        bool shown = frostFist.panelDesc.activeInHierarchy;
+        // Moth's third ability weakens: the token is the first of that ability's badges.
+        OrderbarTokenHandler strike = lm.primalInfoCanvas.GetComponent<PrimalInfo>().tokenHandlers[2];
+        strike.OnHoverEnter(0);
+        bool shown = strike.panelDesc.activeInHierarchy;
         InputAction.Release("<Mouse>/rightButton");
         Session.Run(0.1f);
 
         Assert.True(shown);
-        Assert.Equal("Weaken", frostFist.title.text);
+        Assert.Equal("Weaken", strike.title.text);
         Assert.Empty(Session.errors);
     }
 
@@ -811,7 +811,10 @@ public class FightTests
         Assert.Empty(Session.errors);
     }
 
-    /// <summary>The first fight of the tutorial path on a first play, before the team is placed.</summary>
+    /// <summary>
+    /// The first fight of the tutorial run on a first play, before the team is placed: the tutorial
+    /// primal against the run's two opening bots, the gunner worn down so that one hit ends it.
+    /// </summary>
     internal static LevelManager StartTutorialFight() => StartFight(() =>
     {
         GM.playingStory = true;
@@ -819,28 +822,90 @@ public class FightTests
         GM.key_Data.pathName = "tutorial";
         GM.key_Data.fightNumber = 0;
         GM.key_Data.lastEncounter = mapEncounter.combat;
-        GM.key_Data.team = new List<primalToSpawn> { new primalToSpawn(0, "Moth", 20, true, false) };
+        GM.key_Data.team = new List<primalToSpawn> { new primalToSpawn(0, "IceGolem", 60, true, false) };
         UseBoard(Plain);
-        GM.primalsToFetch = new List<primalToSpawn> { new primalToSpawn(1, "IceGolem", 60, true, false) };
+        GM.primalsToFetch = new List<primalToSpawn> { new primalToSpawn(1, "JoustingBot", 60, true, false), new primalToSpawn(1, "GunnerBot", 4, false, false) };
         GM.primalsToFetch.AddRange(GM.key_Data.team);
     });
+
+    /// <summary>The tutorial steps on screen, e.g. "9".</summary>
+    static string Steps(LevelManager lm) => string.Join(",", Enumerable.Range(0, lm.tutorials.Length).Where(i => lm.tutorials[i].activeSelf));
+
+    /// <summary>Time passes until team 0 may move.</summary>
+    internal static void WaitForTurn(LevelManager lm)
+    {
+        for (int i = 0; i < 40 && !(lm.primalsOnBoardList[lm.listPointer].team == 0 && GM.gamestate == "moveAction" && !GM.cannotAlterACtion); i++) Session.Run(0.5f);
+    }
 
     [Fact]
     public void TheFirstTutorialFightLeadsThroughItsSteps()
     {
         LevelManager lm = StartTutorialFight();
+        MapRenderer map = lm.GetComponent<MapRenderer>();
         Assert.True(GM.key_Data.firstTimePlaying);
-        Assert.True(lm.tutorials[0].activeSelf);
-
+        Assert.Equal("0", Steps(lm));
         lm.TutorialOk(0);
-        Assert.True(lm.tutorials[1].activeSelf);
+        Assert.Equal("1", Steps(lm));
         lm.TutorialOk(1);
-        Assert.True(lm.tutorials[2].activeSelf);
-        ClickHex(lm.GetComponent<MapRenderer>().spawnHexes0[0]);
+        Assert.Equal("2", Steps(lm));
+        ClickHex(map.spawnHexes0[0]);
         Session.Run(2f);
+        Assert.Equal("3", Steps(lm));
+        lm.TutorialOk(3);
+        lm.TutorialOk(4);
+        lm.TutorialOk(5);
+        Assert.Equal("6", Steps(lm));
+        // A bot moves first: the move closes step 6.
+        WaitForTurn(lm);
+        Assert.Equal("7", Steps(lm));
+        lm.TutorialOk(7);
+        Assert.Equal("8", Steps(lm));
+        MovePrimal golem = Unit(lm, 0), gunner = Named(lm, "GunnerBot");
 
-        Assert.False(lm.tutorials[2].activeSelf);
-        Assert.True(lm.tutorials[3].activeSelf);
+        // Step 8 asks for the fourth ability, Bulwark; the walk pays its mana, and its use closes step 9.
+        Session.Key("<Keyboard>/r");
+        Assert.Equal("9", Steps(lm));
+        Use("q", Enumerable.Range(0, 16).First(h => Hex(h).type == "Plain" && map.IsAdjacent(h, golem.myHex)));
+        Use("r", golem.myHex);
+        Assert.Equal("", Steps(lm));
+        WaitForTurn(lm);
+        Assert.Equal("10", Steps(lm));
+        lm.TutorialOk(10);
+        Assert.Equal("12", Steps(lm));
+        Use("q", Enumerable.Range(0, 16).First(h => Hex(h).type == "Plain" && map.IsAdjacent(h, gunner.myHex) && map.IsAdjacent(h, golem.myHex)));
+        Assert.Equal("", Steps(lm));
+
+        // Frost Fist ends the gunner; with one bot left, step 14 opens and the second ability closes it.
+        Use("e", gunner.myHex);
+        WaitForTurn(lm);
+        Assert.Equal("14", Steps(lm));
+        Session.Key("<Keyboard>/w");
+        Assert.Equal("", Steps(lm));
+        Assert.True(lm.arrows.activeSelf);
+        Assert.False(GM.key_Data.seenToken);
+        Assert.Empty(Session.errors);
+    }
+
+    [Fact]
+    public void TheFirstTokenOfASaveOpensTheTokenTutorial()
+    {
+        LevelManager lm = StartStoryFight(null, new primalToSpawn(1, "IceGolem", 60, true, false));
+        WalkNextToEnemy(lm);
+
+        // Moth's Strike weakens: the save's first token.
+        Use("e", Unit(lm, 1).myHex);
+        Assert.Equal("22", Steps(lm));
+        Assert.True(GM.tokensTutorialOn);
+        lm.LearnTokens();
+        Assert.Equal("23", Steps(lm));
+        lm.TutorialOk(23);
+        Assert.Equal("24", Steps(lm));
+        Assert.True(lm.altButtonObj.activeSelf);
+        Session.Key("<Keyboard>/alt");
+
+        Assert.Equal("", Steps(lm));
+        Assert.False(GM.tokensTutorialOn);
+        Assert.True(GM.key_Data.seenToken);
         Assert.Empty(Session.errors);
     }
 }
