@@ -145,10 +145,14 @@ public static partial class Scenes
             skip: new[] { "equipment", "codex", "boonStart" });
     }
 
-    /// <summary>The dialog box: the speaker and phrase texts sit in the panel, so they hide with it.</summary>
+    /// <summary>
+    /// The dialog box: the speaker and phrase texts sit in the panel, so they hide with it; a click
+    /// on the panel steps the dialog, in every scene.
+    /// </summary>
     static void Dialog(DialogManager dialog)
     {
         GameObject panel = Wiring.Placeholder("dialogPanel", dialog.transform);
+        panel.GetComponent<Button>().onClick.AddListener(dialog.ShowNextPhrase);
         SetPrivate(dialog, "dialogPanel", panel);
         SetPrivate(dialog, "speakerText", Wiring.Placeholder("speakerText", panel.transform).GetComponent<TextMeshProUGUI>());
         SetPrivate(dialog, "phraseText", Wiring.Placeholder("phraseText", panel.transform).GetComponent<TextMeshProUGUI>());

@@ -797,6 +797,7 @@ public partial class LevelManager : MonoBehaviour
                 AudioManager.instance.PlaySound("new_turn");
                 wasEnemyTurn = false;
             }
+            ShowTokens();
             finishedHandlingTokens = true;
         }
         else 

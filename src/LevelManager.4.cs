@@ -420,6 +420,7 @@ public partial class LevelManager : MonoBehaviour {
                         }
 
                     }
+                    primalsOnBoardList[listPointer].primalObj.GetComponent<MovePrimal>().hpBarObj.GetComponent<HpBar>().SetHealth(primalsOnBoardList[listPointer].primalObj.GetComponent<MovePrimal>().currenthp);
                     ApplyTokensToPrimal(_primalChecked, currentAbility.tokens, false);
                 }
             }
@@ -464,6 +465,7 @@ public partial class LevelManager : MonoBehaviour {
                             primalsOnBoardList[listPointer].primalObj.GetComponent<MovePrimal>().shieldBar.SetHealth(0);
                         }
                     }
+                    primalsOnBoardList[listPointer].primalObj.GetComponent<MovePrimal>().hpBarObj.GetComponent<HpBar>().SetHealth(primalsOnBoardList[listPointer].primalObj.GetComponent<MovePrimal>().currenthp);
                 }
             }
         } //End GIVESHIELD

@@ -96,7 +96,7 @@ public class ArenaTests
 
         Assert.Equal("Map1", GM.mapToLoad);
         Assert.Equal(new[] { "FlowerMan", "CrystalFrog", "FlowerMan" }, Team(0));
-        Assert.Equal(arena.aiSpawnLists.Single(l => l.lengthRef == 3).primalSet.Select(i => arena.names[i]), Team(1));
+        Assert.Contains(Team(1), arena.aiSpawnLists.Where(l => l.lengthRef == 3).Select(l => l.primalSet.Select(i => arena.names[i])));
         Assert.Equal(1, GM.primalsToFetch[0].team);
     }
 
@@ -116,6 +116,35 @@ public class ArenaTests
         // The AI's two first units have moved and the turn is the player's.
         Assert.True(lm.primalsOnBoardList[0].moved && lm.primalsOnBoardList[1].moved);
         Assert.Equal(0, lm.primalsOnBoardList[lm.listPointer].team);
+    }
+
+    [Fact]
+    public void OnceTheRosterUnlocksTheAiFieldsTierTwoPrimalsAndPlaysThem()
+    {
+        LaunchArena();
+        arenaManager arena = Session.Find<arenaManager>();
+        GM.key_Data.gamesPlayed = arena.gamesRequiredToUnlockPrimal.Max();
+        GM.key_Data.seenToken = true;
+        arena.TogglePrimalPlacing();
+        arena.Play(true);
+        Session.Run(0.6f);
+        arena.HighlightIsland(1);
+        // The AI's line-up is drawn among those of the map's size; this roll draws the one on the whole roster.
+        UnityEngine.Random.InitState(2);
+        arena.LockIn();
+        foreach (int pick in new[] { 0, 1, 2, 3 })
+        {
+            arena.HighlightPrimal(pick);
+            arena.LockIn();
+            Session.Run(0.6f);
+        }
+        RunUntilScene("FightScene");
+        Assert.Equal(new[] { "IceGolem2", "FlowerMan2", "Moth2", "CrystalFrog2" }, Team(1));
+
+        FightTests.Skip(10);
+        LevelManager lm = Session.Find<LevelManager>();
+        Assert.All(lm.primalsOnBoardList.Where(p => p.team == 1), p => Assert.True(p.moved));
+        Assert.Empty(Session.errors);
     }
 
     [Fact]

@@ -177,6 +177,22 @@ public class EndingTests
     }
 
     [Fact]
+    public void ClicksOnTheDialogStepTheTestersConversationToItsEnd()
+    {
+        RuntimeUIManager tester = OpenDialogTester();
+        tester.branchDropdown.value = tester.allBranches.IndexOf(conversationType.flyChat);
+        Criterium(tester, criterium.firstBossNotDefeated).isOn = true;
+        tester.triggerButton.onClick.Invoke();
+        GameObject panel = Field<GameObject>(DialogManager.instance, "dialogPanel");
+
+        panel.GetComponent<Button>().onClick.Invoke();
+        Assert.Equal("Choose carefully.", Field<TextMeshProUGUI>(DialogManager.instance, "phraseText").text);
+        panel.GetComponent<Button>().onClick.Invoke();
+        Assert.False(panel.activeSelf);
+        Assert.False(GM.showingDialog);
+    }
+
+    [Fact]
     public void OnlyTheTickedCriteriaCountAsReached()
     {
         RuntimeUIManager tester = OpenDialogTester();
