@@ -141,9 +141,14 @@ public class ArenaTests
         RunUntilScene("FightScene");
         Assert.Equal(new[] { "IceGolem2", "FlowerMan2", "Moth2", "CrystalFrog2" }, Team(1));
 
-        FightTests.Skip(10);
+        // Team 0 passes; a round ends only when each AI unit has ended its turn.
         LevelManager lm = Session.Find<LevelManager>();
-        Assert.All(lm.primalsOnBoardList.Where(p => p.team == 1), p => Assert.True(p.moved));
+        for (int i = 0; i < 12 && GM.roundNum < 3; i++)
+        {
+            FightTests.Skip(1);
+            FightTests.WaitForTurn(lm);
+        }
+        Assert.Equal(3, GM.roundNum);
         Assert.Empty(Session.errors);
     }
 

@@ -69,9 +69,13 @@ public class FightRulesTests
     }
 
     [Fact]
-    public void DevouringAnAllyTauntsInAStoryFight()
+    public void DevouringAnAllyTauntsUntilTheDevourersNextTurnInAStoryFight()
     {
-        LevelManager lm = StartStoryFight(null, () => GM.primalsToFetch.Insert(1, new primalToSpawn(0, "IceGolem2", 60, true, false)), new primalToSpawn(1, "IceGolem", 60, true, false));
+        LevelManager lm = StartStoryFight(null, () =>
+        {
+            GM.key_Data.seenToken = GM.key_Data.tokensOn = true;
+            GM.primalsToFetch.Insert(1, new primalToSpawn(0, "IceGolem2", 60, true, false));
+        }, new primalToSpawn(1, "IceGolem", 60, true, false));
         MapRenderer map = lm.GetComponent<MapRenderer>();
         MovePrimal golem = Named(lm, "IceGolem2");
         ClickHex(map.spawnHexes0.First(h => Hex(h).type == "Plain" && map.IsAdjacent(h, golem.myHex)));
@@ -83,8 +87,15 @@ public class FightRulesTests
 
         Use("e", Named(lm, "Moth").myHex);
 
+        primalOnBoard onBoard = lm.primalsOnBoardList.Single(p => p.primalName == "IceGolem2");
         Assert.DoesNotContain(lm.primalsOnBoardList, p => p.primalName == "Moth");
-        Assert.Equal(1, lm.primalsOnBoardList.Single(p => p.primalName == "IceGolem2").tokens[1]);
+        Assert.Equal(1, onBoard.tokens[1]);
+        Assert.Contains(golem.tokenHandler.tokenObjs, o => o.activeSelf);
+
+        // The taunt ends when its holder's next turn starts, and its badge with it.
+        for (int i = 0; i < 6 && (i == 0 || lm.primalsOnBoardList[lm.listPointer] != onBoard); i++) Skip(1);
+        Assert.Equal(0, onBoard.tokens[1]);
+        Assert.Equal(onBoard.tokens.Count(t => t != 0), golem.tokenHandler.tokenObjs.Count(o => o.activeSelf));
         Assert.Empty(Session.errors);
     }
 

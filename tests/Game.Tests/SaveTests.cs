@@ -36,7 +36,8 @@ public class SaveTests
         options.SerializeJson_Save();
 
         string text = File.ReadAllText(Path.Combine(folder, "saved-data.json"));
-        Assert.Equal(encrypted, !text.StartsWith("{"));
+        // The ciphertext starts with a random IV, so only the absence of the plain fields tells it.
+        Assert.Equal(encrypted, !text.Contains("\"gems\":42"));
 
         GM.key_Data = Key_Data.Default;
         options.SerializeJson_Load();
