@@ -146,6 +146,14 @@ public class EndingTests
     static Toggle Criterium(RuntimeUIManager tester, criterium c) =>
         tester.criteriaParent.GetComponentsInChildren<Toggle>().Single(t => t.GetComponentInChildren<Text>().text == c.ToString());
 
+    /// <summary>Shows the fly chat branch with that criterium ticked, as the tester's trigger does.</summary>
+    static void TriggerFlyChat(RuntimeUIManager tester, criterium c)
+    {
+        tester.branchDropdown.value = tester.allBranches.IndexOf(conversationType.flyChat);
+        Criterium(tester, c).isOn = true;
+        tester.triggerButton.onClick.Invoke();
+    }
+
     static RuntimeUIManager OpenDialogTester()
     {
         Session.Launch();
@@ -161,9 +169,7 @@ public class EndingTests
         RuntimeUIManager tester = OpenDialogTester();
         Assert.True(OptionsManager.instance == null);
 
-        tester.branchDropdown.value = tester.allBranches.IndexOf(conversationType.flyChat);
-        Criterium(tester, criterium.firstBossNotDefeated).isOn = true;
-        tester.triggerButton.onClick.Invoke();
+        TriggerFlyChat(tester, criterium.firstBossNotDefeated);
 
         Assert.True(GM.showingDialog);
         Assert.Equal("Islands ahead. Pick where we land.", Field<TextMeshProUGUI>(DialogManager.instance, "phraseText").text);
@@ -180,9 +186,7 @@ public class EndingTests
     public void ClicksOnTheDialogStepTheTestersConversationToItsEnd()
     {
         RuntimeUIManager tester = OpenDialogTester();
-        tester.branchDropdown.value = tester.allBranches.IndexOf(conversationType.flyChat);
-        Criterium(tester, criterium.firstBossNotDefeated).isOn = true;
-        tester.triggerButton.onClick.Invoke();
+        TriggerFlyChat(tester, criterium.firstBossNotDefeated);
         GameObject panel = Field<GameObject>(DialogManager.instance, "dialogPanel");
 
         panel.GetComponent<Button>().onClick.Invoke();
@@ -196,9 +200,7 @@ public class EndingTests
     public void OnlyTheTickedCriteriaCountAsReached()
     {
         RuntimeUIManager tester = OpenDialogTester();
-        tester.branchDropdown.value = tester.allBranches.IndexOf(conversationType.flyChat);
-        Criterium(tester, criterium.firstBossDefeated).isOn = true;
-        tester.triggerButton.onClick.Invoke();
+        TriggerFlyChat(tester, criterium.firstBossDefeated);
 
         Assert.Equal("The machine is gone. The sky is ours.", Field<TextMeshProUGUI>(DialogManager.instance, "phraseText").text);
         Assert.False(GM.key_Data.storyThresholds.Single(t => t.c == criterium.firstBossNotDefeated).reached);
