@@ -85,10 +85,8 @@ public static partial class Scenes
             new aiSpawnList { lengthRef = 4, primalSet = new[] { 1, 2, 0, 3 } },
             new aiSpawnList { lengthRef = 5, primalSet = new[] { 3, 1, 2, 0, 2 } },
             new aiSpawnList { lengthRef = 6, primalSet = new[] { 0, 1, 2, 3, 1, 2 } },
-            // Line-ups on the whole roster; while 4-7 are locked, a locked pick repeats the last highlighted primal (the player's).
-            new aiSpawnList { lengthRef = 3, primalSet = new[] { 7, 4, 5 } },
-            new aiSpawnList { lengthRef = 4, primalSet = new[] { 4, 5, 6, 7 } },
-            new aiSpawnList { lengthRef = 5, primalSet = new[] { 6, 0, 7, 5, 4 } },
+            // A line-up on the whole roster only for the last map, which opens (4 games) after roster 4-7 (3 games):
+            // the draw has no unlock check, and a locked pick repeats the last highlighted primal (the player's).
             new aiSpawnList { lengthRef = 6, primalSet = new[] { 4, 1, 5, 6, 3, 7 } },
         };
     }

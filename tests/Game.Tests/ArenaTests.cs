@@ -76,6 +76,8 @@ public class ArenaTests
         arena.Play(true);
         Session.Run(0.6f);
         arena.HighlightIsland(0);
+        // This roll drew a line-up on the whole roster when the first map had one; roster 4-7 is locked here.
+        UnityEngine.Random.InitState(2);
         arena.LockIn();
         foreach (int pick in new[] { 1, 3, 1 })
         {
@@ -123,27 +125,28 @@ public class ArenaTests
     {
         LaunchArena();
         arenaManager arena = Session.Find<arenaManager>();
-        GM.key_Data.gamesPlayed = arena.gamesRequiredToUnlockPrimal.Max();
+        // The line-up on the whole roster is the last map's, which opens after the roster.
+        GM.key_Data.gamesPlayed = arena.gamesRequiredToUnlockMap[3];
         GM.key_Data.seenToken = true;
         arena.TogglePrimalPlacing();
         arena.Play(true);
         Session.Run(0.6f);
-        arena.HighlightIsland(1);
+        arena.HighlightIsland(3);
         // The AI's line-up is drawn among those of the map's size; this roll draws the one on the whole roster.
         UnityEngine.Random.InitState(2);
         arena.LockIn();
-        foreach (int pick in new[] { 0, 1, 2, 3 })
+        foreach (int pick in new[] { 0, 1, 2, 3, 0, 1 })
         {
             arena.HighlightPrimal(pick);
             arena.LockIn();
             Session.Run(0.6f);
         }
         RunUntilScene("FightScene");
-        Assert.Equal(new[] { "IceGolem2", "FlowerMan2", "Moth2", "CrystalFrog2" }, Team(1));
+        Assert.Equal(new[] { "IceGolem2", "FlowerMan", "FlowerMan2", "Moth2", "CrystalFrog", "CrystalFrog2" }, Team(1));
 
         // Team 0 passes; a round ends only when each AI unit has ended its turn.
         LevelManager lm = Session.Find<LevelManager>();
-        for (int i = 0; i < 12 && GM.roundNum < 3; i++)
+        for (int i = 0; i < 30 && GM.roundNum < 3; i++)
         {
             FightTests.Skip(1);
             FightTests.WaitForTurn(lm);
