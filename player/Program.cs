@@ -14,7 +14,7 @@
 //   key name | press name | release name   a key or mouse button (esc space lmb rmb alt c i 1 2 3 q w e r)
 //   wait seconds                    time passes
 //   show [all|name]                 the scene and its active texts (all: every active object;
-//                                   name: the objects of that name, shown or hidden); a dropdown
+//                                   name: the objects of that name, shown or hidden, and where); a dropdown
 //                                   shows its choice (by name: its entries), a toggle's label its box
 //   quit
 using System;
@@ -209,7 +209,7 @@ public static class Program
     /// <summary>
     /// Prints the scene and what is on screen: the active texts; with "all" every active object;
     /// with a name, each object of that name (or that name and a number), shown or hidden, with
-    /// its text and its sprite.
+    /// its text, its sprite and its place.
     /// </summary>
     static void Show(string what)
     {
@@ -232,8 +232,13 @@ public static class Program
             if (what != null && what != "all")
             {
                 if (go.name != what && !(go.name.StartsWith(what) && go.name.Substring(what.Length).All(char.IsDigit))) continue;
-                Sprite sprite = go.GetComponent<Image>()?.sprite ?? go.GetComponent<SpriteRenderer>()?.sprite;
-                Console.WriteLine(line + (sprite != null ? " [" + sprite.name + "]" : "") + (go.activeInHierarchy ? "" : " (hidden)"));
+                // A sprite drawn fully transparent is not on screen either.
+                Image image = go.GetComponent<Image>();
+                SpriteRenderer renderer = go.GetComponent<SpriteRenderer>();
+                Sprite sprite = image != null && image.color.a > 0f ? image.sprite : renderer != null && renderer.color.a > 0f ? renderer.sprite : null;
+                // Where it stands on screen (world x, y), as the board shows where each unit is.
+                Vector3 at = go.transform.position;
+                Console.WriteLine(line + (sprite != null ? " [" + sprite.name + "]" : "") + " at " + Math.Round(at.x) + "," + Math.Round(at.y) + (go.activeInHierarchy ? "" : " (hidden)"));
             }
             else if (go.activeInHierarchy && (text.Length > 0 || what == "all")) Console.WriteLine(line);
         }

@@ -813,7 +813,7 @@ public class FightTests
 
     /// <summary>
     /// The first fight of the tutorial run on a first play, before the team is placed: the tutorial
-    /// primal against the run's two opening bots, the gunner worn down so that one hit ends it.
+    /// primal against the run's two opening bots.
     /// </summary>
     internal static LevelManager StartTutorialFight() => StartFight(() =>
     {
@@ -824,7 +824,7 @@ public class FightTests
         GM.key_Data.lastEncounter = mapEncounter.combat;
         GM.key_Data.team = new List<primalToSpawn> { new primalToSpawn(0, "IceGolem", 60, true, false) };
         UseBoard(Plain);
-        GM.primalsToFetch = new List<primalToSpawn> { new primalToSpawn(1, "JoustingBot", 60, true, false), new primalToSpawn(1, "GunnerBot", 4, false, false) };
+        GM.primalsToFetch = new List<primalToSpawn> { new primalToSpawn(1, "JoustingBot", 60, true, false), new primalToSpawn(1, "GunnerBot", 60, true, false) };
         GM.primalsToFetch.AddRange(GM.key_Data.team);
     });
 
@@ -860,7 +860,7 @@ public class FightTests
         Assert.Equal("7", Steps(lm));
         lm.TutorialOk(7);
         Assert.Equal("8", Steps(lm));
-        MovePrimal golem = Unit(lm, 0), gunner = Named(lm, "GunnerBot");
+        MovePrimal golem = Unit(lm, 0);
 
         // Step 8 asks for the fourth ability, Bulwark; the walk pays its mana, and its use closes step 9.
         Session.Key("<Keyboard>/r");
@@ -872,13 +872,21 @@ public class FightTests
         Assert.Equal("10", Steps(lm));
         lm.TutorialOk(10);
         Assert.Equal("12", Steps(lm));
-        Use("q", Enumerable.Range(0, 16).First(h => Hex(h).type == "Plain" && map.IsAdjacent(h, gunner.myHex) && map.IsAdjacent(h, golem.myHex)));
-        Assert.Equal("", Steps(lm));
-
-        // Frost Fist ends the gunner; with one bot left, step 14 opens and the second ability closes it.
-        Use("e", gunner.myHex);
-        WaitForTurn(lm);
+        // Each turn the golem walks next to the nearer bot (the walk closes step 12) and hits it with
+        // Frost Fist; once one bot is left, step 14 opens and the second ability closes it.
+        for (int turn = 0; turn < 20 && Steps(lm) != "14"; turn++)
+        {
+            MovePrimal bot = lm.primalsOnBoardList.Where(p => p.team == 1).Select(p => p.primalObj.GetComponent<MovePrimal>())
+                .OrderBy(b => map.CalculateDistanceFromOrigin(golem.myHex, b.myHex)).First();
+            Use("q", Enumerable.Range(0, 16).Where(h => Hex(h).type == "Plain" && map.IsAdjacent(h, bot.myHex))
+                .OrderBy(h => map.CalculateDistanceFromOrigin(golem.myHex, h)).First());
+            Assert.Equal("", Steps(lm));
+            Use("e", bot.myHex);
+            WaitForTurn(lm);
+        }
         Assert.Equal("14", Steps(lm));
+        Assert.Single(lm.primalsOnBoardList, p => p.team == 1);
+        Assert.Contains(lm.primalsOnBoardList, p => p.team == 0);
         Session.Key("<Keyboard>/w");
         Assert.Equal("", Steps(lm));
         Assert.True(lm.arrows.activeSelf);

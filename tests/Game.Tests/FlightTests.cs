@@ -66,8 +66,10 @@ public class FlightTests
         Assert.Equal("prologue0", GM.key_Data.pathName);
         Assert.Equal(new[] { "IceGolem" }, GM.key_Data.team.Select(p => p.primalName));
         Assert.Same(GM.key_Data.currentRun.PremadeChoices, flight.mm.choices);
-        Assert.Equal(flight.mm.buttonSprites[(int)mapEncounter.gold], flight.mm.buttons[2].GetComponent<UnityEngine.UI.Image>().sprite);
-        Assert.False(flight.mm.buttons[4 * 3].activeSelf);
+        // The first row is the opening fight alone; the rows past the run's four are hidden.
+        Assert.Equal(flight.mm.buttonSprites[(int)mapEncounter.combat], flight.mm.buttons[1].GetComponent<UnityEngine.UI.Image>().sprite);
+        Assert.False(flight.mm.buttons[0].activeSelf || flight.mm.buttons[2].activeSelf || flight.mm.buttons[3].activeSelf);
+        Assert.False(flight.mm.buttons[4 * 4].activeSelf);
         Assert.True(GM.showingDialog);
         Assert.False(flight.mm.canGoForward);
 
@@ -111,8 +113,8 @@ public class FlightTests
     [Fact]
     public void RecruitJoinsTheTeamThenSpeaksAndTheMapMovesOn()
     {
-        FlightManager flight = EnterPrologue();
-        Travel(flight, 0);
+        FlightManager flight = EnterPrologue(returningPlayer: true);
+        Travel(flight, 2);
         string recruit = flight.primalsToChoose[0];
         Assert.Null(GameObject.Find("islandNumber"));
 
@@ -126,19 +128,19 @@ public class FlightTests
         Session.Run(6f);
         Assert.Equal(1, flight.mm.iterator);
         Assert.True(flight.mm.canGoForward);
-        // From the first column only the next row's first two islands can be reached; the third
-        // explodes and is gone from the run.
+        // From the third column the next row's first island can't be reached; it explodes and is
+        // gone from the run.
         Assert.True(flight.mm.buttons[1].activeSelf);
-        Assert.False(flight.mm.buttons[2].activeSelf);
-        Assert.Equal(mapEncounter.empty, GM.key_Data.currentRun.PremadeChoices[1].encounters[2]);
+        Assert.False(flight.mm.buttons[0].activeSelf);
+        Assert.Equal(mapEncounter.empty, GM.key_Data.currentRun.PremadeChoices[1].encounters[0]);
         Assert.Empty(Session.errors);
     }
 
     [Fact]
     public void RecruitsConversationReadToItsEndCompletesItsGlossary()
     {
-        FlightManager flight = EnterPrologue();
-        Travel(flight, 0);
+        FlightManager flight = EnterPrologue(returningPlayer: true);
+        Travel(flight, 2);
         string recruit = flight.primalsToChoose[0];
         Session.Find<PrimalInfo>().ChoosePrimal(0);
         Session.Run(1.1f);
@@ -158,8 +160,8 @@ public class FlightTests
     [Fact]
     public void BoonIsAddedAndTheMapMovesOn()
     {
-        FlightManager flight = EnterPrologue();
-        Travel(flight, 1);
+        FlightManager flight = EnterPrologue(returningPlayer: true);
+        Travel(flight, 3);
         buff offered = flight.buffsToChoose[1];
 
         Session.Find<PrimalInfo>().ChoosePrimal(1);
@@ -174,8 +176,11 @@ public class FlightTests
     [Fact]
     public void GoldValveSpinsAndPaysWhatItShows()
     {
-        FlightManager flight = EnterPrologue();
-        Travel(flight, 2);
+        FlightManager flight = EnterPrologue(returningPlayer: true);
+        Travel(flight, 0);
+        Session.Run(9f);
+        // The second row: gold, combat, gems.
+        Travel(flight, 0);
         Session.Run(1f);
         CurrencyValve valve = Session.Find<CurrencyValve>();
 
@@ -191,9 +196,9 @@ public class FlightTests
         Assert.Equal(shown, GM.key_Data.cash);
         Assert.Equal(shown.ToString(), flight.BankTextObjs[0].GetComponent<TextMeshProUGUI>().text);
         Assert.False(valve.gameObject.activeSelf);
-        Assert.Equal(1, GM.key_Data.pathProgression);
+        Assert.Equal(2, GM.key_Data.pathProgression);
         Session.Run(4.6f);
-        Assert.Equal(1, flight.mm.iterator);
+        Assert.Equal(2, flight.mm.iterator);
         Assert.Empty(Session.errors);
     }
 
@@ -269,7 +274,7 @@ public class FlightTests
     {
         FlightManager flight = EnterPrologue();
 
-        flight.mm.ClickOnButton(3);
+        flight.mm.ClickOnButton(1);
 
         Assert.Equal(new[] { "JoustingBot", "GunnerBot" }, GM.key_Data.currentRun.fightsToOpenWith[0].enemiesToSpawn);
         Assert.Equal(new[] { "2", "0", "0", "0" }, flight.mm.primalNumber.Select(t => t.text));
@@ -312,9 +317,9 @@ public class FlightTests
     [Fact]
     public void EighthPrimalWaitsUntilOneLeavesThenTheRunGoesOn()
     {
-        FlightManager flight = EnterPrologue();
+        FlightManager flight = EnterPrologue(returningPlayer: true);
         for (int i = 0; i < 6; i++) GM.key_Data.team.Add(new primalToSpawn(0, "Moth", 60, true, false));
-        Travel(flight, 0);
+        Travel(flight, 2);
         string recruit = flight.primalsToChoose[2];
 
         Session.Find<PrimalInfo>().ChoosePrimal(2);
@@ -386,10 +391,10 @@ public class FlightTests
     [Fact]
     public void RerollIsFreeOnceWithTheUpgradeThenCostsADoublingPrice()
     {
-        FlightManager flight = EnterPrologue();
+        FlightManager flight = EnterPrologue(returningPlayer: true);
         GM.key_Data.upgrades[77] = true;
         GM.key_Data.cash = 80;
-        Travel(flight, 0);
+        Travel(flight, 2);
         PrimalInfo recruits = Session.Find<PrimalInfo>();
 
         recruits.TriggerReroll();
