@@ -872,16 +872,13 @@ public class FightTests
         Assert.Equal("10", Steps(lm));
         lm.TutorialOk(10);
         Assert.Equal("12", Steps(lm));
-        // Each turn the golem walks next to the nearer bot (the walk closes step 12) and hits it with
-        // Frost Fist; once one bot is left, step 14 opens and the second ability closes it.
+        // Each turn the golem walks next to a bot (the walk closes step 12) and hits it with Frost
+        // Fist; once one bot is left, step 14 opens and the second ability closes it.
         for (int turn = 0; turn < 20 && Steps(lm) != "14"; turn++)
         {
-            MovePrimal bot = lm.primalsOnBoardList.Where(p => p.team == 1).Select(p => p.primalObj.GetComponent<MovePrimal>())
-                .OrderBy(b => map.CalculateDistanceFromOrigin(golem.myHex, b.myHex)).First();
-            Use("q", Enumerable.Range(0, 16).Where(h => Hex(h).type == "Plain" && map.IsAdjacent(h, bot.myHex))
-                .OrderBy(h => map.CalculateDistanceFromOrigin(golem.myHex, h)).First());
+            WalkNextToEnemy(lm);
             Assert.Equal("", Steps(lm));
-            Use("e", bot.myHex);
+            Use("e", Unit(lm, 1).myHex);
             WaitForTurn(lm);
         }
         Assert.Equal("14", Steps(lm));
