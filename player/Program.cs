@@ -235,7 +235,7 @@ public static class Program
                 // A sprite drawn fully transparent is not on screen either.
                 Image image = go.GetComponent<Image>();
                 SpriteRenderer renderer = go.GetComponent<SpriteRenderer>();
-                Sprite sprite = image != null && image.color.a > 0f ? image.sprite : renderer != null && renderer.color.a > 0f ? renderer.sprite : null;
+                Sprite sprite = image != null && image.color.a > 0f && image.sprite != null ? image.sprite : renderer != null && renderer.color.a > 0f ? renderer.sprite : null;
                 // Where it stands on screen (world x, y), as the board shows where each unit is.
                 Vector3 at = go.transform.position;
                 Console.WriteLine(line + (sprite != null ? " [" + sprite.name + "]" : "") + " at " + Math.Round(at.x) + "," + Math.Round(at.y) + (go.activeInHierarchy ? "" : " (hidden)"));
