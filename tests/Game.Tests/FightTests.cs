@@ -829,7 +829,7 @@ public class FightTests
     });
 
     /// <summary>The tutorial steps on screen, e.g. "9".</summary>
-    static string Steps(LevelManager lm) => string.Join(",", Enumerable.Range(0, lm.tutorials.Length).Where(i => lm.tutorials[i].activeSelf));
+    internal static string Steps(LevelManager lm) => string.Join(",", Enumerable.Range(0, lm.tutorials.Length).Where(i => lm.tutorials[i].activeSelf));
 
     /// <summary>Time passes until team 0 may move.</summary>
     internal static void WaitForTurn(LevelManager lm)

@@ -52,6 +52,45 @@ public class FlightTests
         Session.Run(0.1f);
     }
 
+    /// <summary>The fight opens and the team is placed on the free spawn hexes, one by one.</summary>
+    static LevelManager PlaceTheTeam()
+    {
+        Session.Run(1f);
+        LevelManager lm = Session.Find<LevelManager>();
+        // A taken hex leaves the list of free spawn hexes.
+        for (int i = 0; i < GM.key_Data.team.Count; i++)
+        {
+            FightTests.ClickHex(lm.GetComponent<MapRenderer>().spawnHexes0[0]);
+            Session.Run(1f);
+        }
+        return lm;
+    }
+
+    /// <summary>The fight is won through the game's skip, which pays each enemy as killed; then back on the map.</summary>
+    static FlightManager WinTheFight(LevelManager lm)
+    {
+        lm.CheatButtonSkip1();
+        Session.Run(2f);
+        lm.StoryEndRun();
+        Session.Run(4f);
+        SkipDialog();
+        Session.Run(6f);
+        return Session.Find<FlightManager>();
+    }
+
+    /// <summary>The tutorial run's recruit rows, the first recruit offered taken on each.</summary>
+    static void TakeTheRecruits(FlightManager flight)
+    {
+        foreach (int island in new[] { 0, 1, 1, 1, 1 })
+        {
+            Travel(flight, island);
+            Session.Find<PrimalInfo>().ChoosePrimal(0);
+            Session.Run(1.1f);
+            SkipDialog();
+            Session.Run(6f);
+        }
+    }
+
     static string Text(string name) => GameObject.Find(name).GetComponent<TextMeshProUGUI>().text;
 
     [Fact]
@@ -66,10 +105,10 @@ public class FlightTests
         Assert.Equal("prologue0", GM.key_Data.pathName);
         Assert.Equal(new[] { "IceGolem" }, GM.key_Data.team.Select(p => p.primalName));
         Assert.Same(GM.key_Data.currentRun.PremadeChoices, flight.mm.choices);
-        // The first row is the opening fight alone; the rows past the run's four are hidden.
+        // The first row is the opening fight alone; the rows past the run's five are hidden.
         Assert.Equal(flight.mm.buttonSprites[(int)mapEncounter.combat], flight.mm.buttons[1].GetComponent<UnityEngine.UI.Image>().sprite);
         Assert.False(flight.mm.buttons[0].activeSelf || flight.mm.buttons[2].activeSelf || flight.mm.buttons[3].activeSelf);
-        Assert.False(flight.mm.buttons[4 * 4].activeSelf);
+        Assert.False(flight.mm.buttons[5 * 4].activeSelf);
         Assert.True(GM.showingDialog);
         Assert.False(flight.mm.canGoForward);
 
@@ -352,31 +391,8 @@ public class FlightTests
         EnterHub();
         FlightManager flight = StartRunFromHub();
         Travel(flight, 1);
-        Session.Run(1f);
-        // The team is placed, then the opening fight is won through the game's skip, which pays
-        // each enemy as killed.
-        LevelManager lm = Session.Find<LevelManager>();
-        foreach (int hex in lm.GetComponent<MapRenderer>().spawnHexes0.Take(2))
-        {
-            FightTests.ClickHex(hex);
-            Session.Run(1f);
-        }
-        lm.CheatButtonSkip1();
-        Session.Run(2f);
-        lm.StoryEndRun();
-        Session.Run(4f);
-        SkipDialog();
-        Session.Run(6f);
-        flight = Session.Find<FlightManager>();
-
-        foreach (int island in new[] { 0, 1, 1, 1, 1 })
-        {
-            Travel(flight, island);
-            Session.Find<PrimalInfo>().ChoosePrimal(0);
-            Session.Run(1.1f);
-            SkipDialog();
-            Session.Run(6f);
-        }
+        flight = WinTheFight(PlaceTheTeam());
+        TakeTheRecruits(flight);
         Assert.Equal(7, GM.key_Data.team.Count);
         Travel(flight, 2);
         Session.Run(2f);
@@ -385,6 +401,47 @@ public class FlightTests
 
         Assert.Equal(8, GM.key_Data.team.Count);
         Assert.True(GM.dealingWithExcessPrimal);
+        Assert.Empty(Session.errors);
+    }
+
+    [Fact]
+    public void TheFirstLaunchsRunEndsTheTutorialInItsThirdFight()
+    {
+        Session.Launch();
+        Session.Find<LoadManager>().ContinueRun();
+        Session.Run(1.2f);
+        SkipDialog();
+        FlightManager flight = Session.Find<FlightManager>();
+        Travel(flight, 1);
+        Session.Run(1f);
+        LevelManager lm = Session.Find<LevelManager>();
+        Assert.Equal("0", FightTests.Steps(lm));
+        lm.TutorialOk(0);
+        lm.TutorialOk(1);
+        flight = WinTheFight(PlaceTheTeam());
+        TakeTheRecruits(flight);
+        // The heal, then the second fight: its steps start at 15.
+        Travel(flight, 1);
+        Session.Run(2f);
+        SkipDialog();
+        Session.Run(6f);
+        Travel(flight, 1);
+        lm = PlaceTheTeam();
+        Session.Run(2f);
+        Assert.Equal("15", FightTests.Steps(lm));
+        flight = WinTheFight(lm);
+
+        // The boss is the third fight: step 20 closes the tutorial.
+        Travel(flight, 1);
+        lm = PlaceTheTeam();
+        Session.Run(2f);
+        Assert.Equal(mapEncounter.boss, GM.key_Data.lastEncounter);
+        Assert.Equal("20", FightTests.Steps(lm));
+        Assert.True(GM.key_Data.firstTimePlaying);
+        lm.TutorialOk(20);
+
+        Assert.Equal("21", FightTests.Steps(lm));
+        Assert.False(GM.key_Data.firstTimePlaying);
         Assert.Empty(Session.errors);
     }
 
