@@ -22,6 +22,16 @@ public class FlightTests
         return Session.Find<FlightManager>();
     }
 
+    /// <summary>A first launch: Menu → Continue → the tutorial run's map, with the opening fly chat read through.</summary>
+    static FlightManager EnterTutorialRun()
+    {
+        Session.Launch();
+        Session.Find<LoadManager>().ContinueRun();
+        Session.Run(1.2f);
+        SkipDialog();
+        return Session.Find<FlightManager>();
+    }
+
     /// <summary>Menu → hub, by skipping the tutorial; what the hub sells is set before the run.</summary>
     static void EnterHub()
     {
@@ -322,11 +332,7 @@ public class FlightTests
     [Fact]
     public void CombatLoadsTheFightWithTheEnemiesThenTheTeam()
     {
-        Session.Launch();
-        Session.Find<LoadManager>().ContinueRun();
-        Session.Run(1.2f);
-        SkipDialog();
-        FlightManager flight = Session.Find<FlightManager>();
+        FlightManager flight = EnterTutorialRun();
 
         flight.mm.ClickOnButton(1);
         flight.GoToNextChoice();
@@ -407,11 +413,7 @@ public class FlightTests
     [Fact]
     public void TheFirstLaunchsRunEndsTheTutorialInItsThirdFight()
     {
-        Session.Launch();
-        Session.Find<LoadManager>().ContinueRun();
-        Session.Run(1.2f);
-        SkipDialog();
-        FlightManager flight = Session.Find<FlightManager>();
+        FlightManager flight = EnterTutorialRun();
         Travel(flight, 1);
         Session.Run(1f);
         LevelManager lm = Session.Find<LevelManager>();
