@@ -118,9 +118,10 @@ public static class GM
     public static int bossChosenAttack;
 
     // Boss layouts on the 10 x 10 boss map (hex id = row * 10 + column; the player's team spawns
-    // on the bottom rows). Each boss body covers hexes at the top centre and spawns on one of
-    // them; the Catus tail is the right part of the Catus body.
-    public static int mechataurSpawnPoint = 14;
+    // on the bottom rows). Each boss body covers hexes at the centre and spawns on one of them:
+    // the Mechataur's on rows 3-4, so that its lower edge borders the rows its swipes hit, the
+    // others' on the top rows; the Catus tail is the right part of the Catus body.
+    public static int mechataurSpawnPoint = 44;
     public static int hortensiusSpawnPoint = 14;
     public static int inferiaSpawnPoint = 14;
     public static int absSpawnPoint = 14;
@@ -129,7 +130,7 @@ public static class GM
     /// <summary>Used by MaestitiaFreeze as a position in its list of freezable hexes.</summary>
     public static int maestitiaSpawnPoint = 14;
 
-    public static int[] mechataurOverrodeHexes = { 3, 4, 5, 6, 13, 14, 15, 16 };
+    public static int[] mechataurOverrodeHexes = { 33, 34, 35, 36, 43, 44, 45, 46 };
     public static int[] hortensiusOverrodeHexes = { 3, 4, 5, 6, 13, 14, 15, 16 };
     public static int[] inferiaOverrodeHexes = { 3, 4, 5, 6, 13, 14, 15, 16 };
     public static int[] absOverrodeHexes = { 3, 4, 5, 6, 13, 14, 15, 16 };

@@ -359,15 +359,24 @@ public class FightTests
     [Fact]
     public void TheMechataurBossFightLoadsAndTheBossActs()
     {
-        LevelManager lm = StartStoryFight("Map2", new primalToSpawn(1, "AX_Mechataur", 60, true, true));
-        MovePrimal boss = Unit(lm, 1);
+        LevelManager lm = StartStoryFight("Map2", () => GM.key_Data.seenToken = true, new primalToSpawn(1, "AX_Mechataur", 60, true, true));
+        MovePrimal boss = Unit(lm, 1), moth = Unit(lm, 0);
 
         Assert.True(GM.mechataurOnField);
         Assert.True(boss.boss);
         Assert.Equal(GM.mechataurSpawnPoint, boss.myHex);
-        Session.Key("<Keyboard>/space");
-        Session.Run(6f);
-        Assert.Equal(0, lm.listPointer);
+
+        // The moth walks up to the body's lower edge in two turns and hits the boss from there;
+        // that hex is in the left swipe, which the boss then chooses.
+        Use("q", 62);
+        Skip(1);
+        WaitForTurn(lm);
+        Use("q", 53);
+        int hp = moth.currenthp;
+        Use("e", GM.mechataurSpawnPoint);
+        Assert.True(boss.currenthp < boss.maxhp);
+        WaitForTurn(lm);
+        Assert.InRange(moth.currenthp, hp - 8, hp - 5);
         Assert.Equal("moveAction", GM.gamestate);
         Assert.Empty(Session.errors);
     }
