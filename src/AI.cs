@@ -2240,7 +2240,7 @@ public class AI : MonoBehaviour
                                             {
                                                 hex.value = (int)((myPrimal.abilityAttack1.e_damage) * aggression);
                                             }
-                                            if (pob.team == 1) valueCompare *= -1;
+                                            if (pob.team == 1) hex.value *= -1;
                                             if (pob.tokens[1] == 1) hex.value += 10000;
                                         }
                                     }
