@@ -69,6 +69,11 @@ public class Blockade : MonoBehaviour
         AudioManager.instance.PlaySound("blockade_hit");
         anim.speed = GM.gameSpeed;
         anim.Play("Blockade_GetHit");
+        if (shieldBar == null)
+        {
+            shieldBar = shieldBarObj.GetComponent<HpBar>();
+            shieldBar.SetMaxHealth(maxhp);
+        }
         
         // Damage strictly below the shield value only drains shields; equal or greater damage
         // breaks them and the remainder hits hp, e.g. 10 dmg on 4 shields leaves hp down by 6 and
