@@ -23,6 +23,7 @@ public class CameraMovement : MonoBehaviour
     private bool isFollowing = false;
 
     private Vector3 shakeOffset = Vector3.zero;  // Holds shake offset
+    private Vector3 appliedShakeOffset = Vector3.zero;  // Offset added in the last LateUpdate
     private Coroutine shakeCoroutine;
 
     void Awake()
@@ -86,7 +87,7 @@ public class CameraMovement : MonoBehaviour
         }
 
          // Start unfollow coroutine when stopping
-        yield return StartCoroutine(UnfollowRoutine(lerpSpeed, 0f));
+        yield return UnfollowRoutine(lerpSpeed, 0f);
     }
 
     // Public method to stop following and smoothly return to the original position with an optional delay
@@ -193,7 +194,7 @@ public class CameraMovement : MonoBehaviour
         }
 
         // After highlight duration, zoom out and smoothly move back to the original position
-        yield return StartCoroutine(UnfollowRoutine(lerpSpeed, 0f));
+        yield return UnfollowRoutine(lerpSpeed, 0f);
     }
 
     public void Shake(float strength, float duration)
@@ -245,6 +246,14 @@ public class CameraMovement : MonoBehaviour
     {
         // Apply shake on top of the current position
         transform.position += shakeOffset;
+        appliedShakeOffset = shakeOffset;
+    }
+
+    private void Update()
+    {
+        // Remove the shake applied last frame before the movement routines run
+        transform.position -= appliedShakeOffset;
+        appliedShakeOffset = Vector3.zero;
     }
 
 

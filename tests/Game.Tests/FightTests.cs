@@ -302,6 +302,7 @@ public class FightTests
         Session.Run(5f);
         GameObject remains = lm.dpSpawners[1].transform.Cast<Transform>().First().gameObject;
         vial jar = lm.vials.GetComponentInChildren<vial>();
+        Vector3 cameraPlace = jar.cameraMov.transform.position;
 
         // The engine's physics would send this when the remains fall into the vial.
         Engine.Send(jar, "OnCollisionEnter2D", new Collision2D { gameObject = remains, contacts = new[] { new ContactPoint2D { point = new Vector2(5f, 7f) } } });
@@ -309,6 +310,8 @@ public class FightTests
         Transform firework = jar.transform.Cast<Transform>().Last();
         Assert.Equal("vialFirework(Clone)", firework.name);
         Assert.Equal(new Vector3(5f, 7f, 0f), firework.position);
+        Session.Run(1f);
+        Assert.True((jar.cameraMov.transform.position - cameraPlace).magnitude < 0.001f);
         Assert.Empty(Session.errors);
     }
 
