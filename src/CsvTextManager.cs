@@ -141,7 +141,7 @@ public class CsvTextManager : MonoBehaviour
         Debug.Log("Loading Dialogs");
         // Splits on ";" followed by a line break, so each record must end with ";", as Clean
         // ensures.
-        string[] lines = Regex.Split(textAssetData.text, ";\r?\n");
+        string[] lines = Regex.Split(File.ReadAllText(filePath), ";\r?\n");
         string[][] cells = new string[lines.Length][];
         Debug.Log("Lines Length Read is " + lines.Length);
         for (int i = 0; i < lines.Length; i++)
