@@ -25,9 +25,6 @@ public class DeadPrimalSpawner : MonoBehaviour
     public void StartSpawning(List<string> spawnListStr)
     {
         nextCheckDelay = spawnDelay;
-        // howManySpawns counts names, not found sprites, so an unmatched name makes spawnListSpr
-        // shorter than howManySpawns and indexing runs past its end.
-        howManySpawns = spawnListStr.Count;
         spawnListSpr = new List<Sprite>();
         foreach(string str in spawnListStr)
         {
@@ -41,6 +38,9 @@ public class DeadPrimalSpawner : MonoBehaviour
                 counter++;
             }
         }
+        // howManySpawns counts the found sprites, so an unmatched name is skipped rather than
+        // indexed.
+        howManySpawns = spawnListSpr.Count;
         startSpawning = true;
     }
 
