@@ -1236,11 +1236,9 @@ public partial class LevelManager : MonoBehaviour {
                 }
                 counter++;
             }
-            // RemoveAt takes a list position, not a hex id. It drops the entry at index
-            // maestitiaSpawnPoint of the filtered list. That entry is the spawn hex only if every
-            // earlier hex was plain, primal or block. The call throws if the list is shorter than
-            // maestitiaSpawnPoint + 1.
-            _hexesToFreeze.RemoveAt(GM.maestitiaSpawnPoint);
+            // The spawn hex is removed by its hex id, so it is never frozen. Nothing is removed
+            // if the spawn hex was not plain, primal or block.
+            _hexesToFreeze.Remove(GM.maestitiaSpawnPoint);
             while (_hexesToFreeze.Count > currentAbility.e_damage) {
                 _hexesToFreeze.RemoveAt(UnityEngine.Random.Range(0, _hexesToFreeze.Count));
             }
