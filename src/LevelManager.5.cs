@@ -116,9 +116,9 @@ public partial class LevelManager : MonoBehaviour
           if (child.GetComponent<hexScript>().hexId == id && !idAdded)
           {
             idAdded = true;
-            // Occupied, blockade and boss hexes are never reshaped; they fall through to the
-            // transfigure check or are added as plain targets.
-            if (currentAbility.e_hexInteraction != "none" && child.GetComponent<hexScript>().type != "Taken" && child.GetComponent<hexScript>().type != "Block" && child.GetComponent<hexScript>().type != "bossOverride")
+            // Occupied, blockade and boss hexes are never reshaped (bush interactions still reach
+            // blockades); they fall through to the transfigure check or are added as plain targets.
+            if (currentAbility.e_hexInteraction != "none" && child.GetComponent<hexScript>().type != "Taken" && (child.GetComponent<hexScript>().type != "Block" || currentAbility.e_hexInteraction == "bushToShield" || currentAbility.e_hexInteraction == "bushToMana") && child.GetComponent<hexScript>().type != "bossOverride")
             {
               if (currentAbility.e_hexInteraction == "destroy")
               {
@@ -167,7 +167,7 @@ public partial class LevelManager : MonoBehaviour
               lastCheckedId = child.GetComponent<hexScript>().hexId;
               // Along the line, create only fills Empty hexes, and skipBombardment reshapes
               // nothing and adds nothing.
-              if (currentAbility.e_hexInteraction != "none" && child.GetComponent<hexScript>().type != "Taken" && child.GetComponent<hexScript>().type != "Block")
+              if (currentAbility.e_hexInteraction != "none" && child.GetComponent<hexScript>().type != "Taken" && (child.GetComponent<hexScript>().type != "Block" || currentAbility.e_hexInteraction == "bushToShield" || currentAbility.e_hexInteraction == "bushToMana"))
               {
                 if (currentAbility.e_hexInteraction == "destroy")
                 {
