@@ -1611,7 +1611,7 @@ public class MapRenderer : MonoBehaviour
     {
         foreach (Transform child in gridParent)
         {
-            if (child.tag == "rock")
+            if (child.tag == "Rock")
             {
                 child.GetComponent<SpriteRenderer>().sortingOrder = ((int)child.transform.position.y + 180) * (-10) + 20;
                 child.GetComponent<hexScript>().Sort(((int)child.transform.position.y + 180) * (-10) + 30);

@@ -111,6 +111,9 @@ public class FightTests
         Assert.Equal(100, Object.FindObjectsOfType<hexScript>().Length);
         Assert.True(GM.primalsBeingPlaced);
         Assert.NotEmpty(lm.GetComponent<MapRenderer>().spawnHexes0);
+        hexScript[] raised = Object.FindObjectsOfType<hexScript>().Where(h => h.tag == "Rock").ToArray();
+        Assert.NotEmpty(raised);
+        Assert.All(raised, h => Assert.Equal(((int)h.transform.position.y + 180) * -10 + 20, h.GetComponent<SpriteRenderer>().sortingOrder));
         Assert.Empty(Session.errors);
     }
 
