@@ -111,6 +111,9 @@ public class FightTests
         Assert.Equal(100, Object.FindObjectsOfType<hexScript>().Length);
         Assert.True(GM.primalsBeingPlaced);
         Assert.NotEmpty(lm.GetComponent<MapRenderer>().spawnHexes0);
+        hexScript[] raised = Object.FindObjectsOfType<hexScript>().Where(h => h.tag == "Rock").ToArray();
+        Assert.NotEmpty(raised);
+        Assert.All(raised, h => Assert.Equal(((int)h.transform.position.y + 180) * -10 + 20, h.GetComponent<SpriteRenderer>().sortingOrder));
         Assert.Empty(Session.errors);
     }
 
@@ -302,6 +305,7 @@ public class FightTests
         Session.Run(5f);
         GameObject remains = lm.dpSpawners[1].transform.Cast<Transform>().First().gameObject;
         vial jar = lm.vials.GetComponentInChildren<vial>();
+        Vector3 cameraPlace = jar.cameraMov.transform.position;
 
         // The engine's physics would send this when the remains fall into the vial.
         Engine.Send(jar, "OnCollisionEnter2D", new Collision2D { gameObject = remains, contacts = new[] { new ContactPoint2D { point = new Vector2(5f, 7f) } } });
@@ -309,6 +313,8 @@ public class FightTests
         Transform firework = jar.transform.Cast<Transform>().Last();
         Assert.Equal("vialFirework(Clone)", firework.name);
         Assert.Equal(new Vector3(5f, 7f, 0f), firework.position);
+        Session.Run(1f);
+        Assert.True((jar.cameraMov.transform.position - cameraPlace).magnitude < 0.001f);
         Assert.Empty(Session.errors);
     }
 
