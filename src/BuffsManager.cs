@@ -840,21 +840,21 @@ public class BuffsManager : MonoBehaviour
                 }
                 else
                 {
-                    // Same-sign generation changes are clamped at zero, so they can never flip the
-                    // sign. For example, -2 plus a modifier of -3 gives -5, which is below zero
-                    // and so becomes 0.
+                    // A same-sign generation change is taken off the value and clamped at zero, so
+                    // it can never flip the sign. For example, -2 less a modifier of -3 gives 1,
+                    // which is above zero and so becomes 0.
                     if (currentPrimal.abilityMove1.mana_value < 0 && manaGenerateDiff[currentPrimal.abilityMove1.mana_type] < 0)
                     {
-                        currentPrimal.abilityMove1.mana_value += manaGenerateDiff[currentPrimal.abilityMove1.mana_type];
-                        if (currentPrimal.abilityMove1.mana_value < 0)
+                        currentPrimal.abilityMove1.mana_value -= manaGenerateDiff[currentPrimal.abilityMove1.mana_type];
+                        if (currentPrimal.abilityMove1.mana_value > 0)
                         {
                             currentPrimal.abilityMove1.mana_value = 0;
                         }
                     }
                     else if (currentPrimal.abilityMove1.mana_value > 0 && manaGenerateDiff[currentPrimal.abilityMove1.mana_type] > 0)
                     {
-                        currentPrimal.abilityMove1.mana_value += manaGenerateDiff[currentPrimal.abilityMove1.mana_type];
-                        if (currentPrimal.abilityMove1.mana_value > 0)
+                        currentPrimal.abilityMove1.mana_value -= manaGenerateDiff[currentPrimal.abilityMove1.mana_type];
+                        if (currentPrimal.abilityMove1.mana_value < 0)
                         {
                             currentPrimal.abilityMove1.mana_value = 0;
                         }
@@ -914,16 +914,16 @@ public class BuffsManager : MonoBehaviour
                 {
                     if (currentPrimal.abilityMove2.mana_value < 0 && manaGenerateDiff[currentPrimal.abilityMove2.mana_type] < 0)
                     {
-                        currentPrimal.abilityMove2.mana_value += manaGenerateDiff[currentPrimal.abilityMove2.mana_type];
-                        if (currentPrimal.abilityMove2.mana_value < 0)
+                        currentPrimal.abilityMove2.mana_value -= manaGenerateDiff[currentPrimal.abilityMove2.mana_type];
+                        if (currentPrimal.abilityMove2.mana_value > 0)
                         {
                             currentPrimal.abilityMove2.mana_value = 0;
                         }
                     }
                     else if (currentPrimal.abilityMove2.mana_value > 0 && manaGenerateDiff[currentPrimal.abilityMove2.mana_type] > 0)
                     {
-                        currentPrimal.abilityMove2.mana_value += manaGenerateDiff[currentPrimal.abilityMove2.mana_type];
-                        if (currentPrimal.abilityMove2.mana_value > 0)
+                        currentPrimal.abilityMove2.mana_value -= manaGenerateDiff[currentPrimal.abilityMove2.mana_type];
+                        if (currentPrimal.abilityMove2.mana_value < 0)
                         {
                             currentPrimal.abilityMove2.mana_value = 0;
                         }
@@ -968,16 +968,16 @@ public class BuffsManager : MonoBehaviour
                 {
                     if (currentPrimal.abilityAttack1.mana_value < 0 && manaGenerateDiff[currentPrimal.abilityAttack1.mana_type] < 0)
                     {
-                        currentPrimal.abilityAttack1.mana_value += manaGenerateDiff[currentPrimal.abilityAttack1.mana_type];
-                        if (currentPrimal.abilityAttack1.mana_value < 0)
+                        currentPrimal.abilityAttack1.mana_value -= manaGenerateDiff[currentPrimal.abilityAttack1.mana_type];
+                        if (currentPrimal.abilityAttack1.mana_value > 0)
                         {
                             currentPrimal.abilityAttack1.mana_value = 0;
                         }
                     }
                     else if (currentPrimal.abilityAttack1.mana_value > 0 && manaGenerateDiff[currentPrimal.abilityAttack1.mana_type] > 0)
                     {
-                        currentPrimal.abilityAttack1.mana_value += manaGenerateDiff[currentPrimal.abilityAttack1.mana_type];
-                        if (currentPrimal.abilityAttack1.mana_value > 0)
+                        currentPrimal.abilityAttack1.mana_value -= manaGenerateDiff[currentPrimal.abilityAttack1.mana_type];
+                        if (currentPrimal.abilityAttack1.mana_value < 0)
                         {
                             currentPrimal.abilityAttack1.mana_value = 0;
                         }
@@ -1059,16 +1059,16 @@ public class BuffsManager : MonoBehaviour
                 {
                     if (currentPrimal.abilityAttack2.mana_value < 0 && manaGenerateDiff[currentPrimal.abilityAttack2.mana_type] < 0)
                     {
-                        currentPrimal.abilityAttack2.mana_value += manaGenerateDiff[currentPrimal.abilityAttack2.mana_type];
-                        if (currentPrimal.abilityAttack2.mana_value < 0)
+                        currentPrimal.abilityAttack2.mana_value -= manaGenerateDiff[currentPrimal.abilityAttack2.mana_type];
+                        if (currentPrimal.abilityAttack2.mana_value > 0)
                         {
                             currentPrimal.abilityAttack2.mana_value = 0;
                         }
                     }
                     else if (currentPrimal.abilityAttack2.mana_value > 0 && manaGenerateDiff[currentPrimal.abilityAttack2.mana_type] > 0)
                     {
-                        currentPrimal.abilityAttack2.mana_value += manaGenerateDiff[currentPrimal.abilityAttack2.mana_type];
-                        if (currentPrimal.abilityAttack2.mana_value > 0)
+                        currentPrimal.abilityAttack2.mana_value -= manaGenerateDiff[currentPrimal.abilityAttack2.mana_type];
+                        if (currentPrimal.abilityAttack2.mana_value < 0)
                         {
                             currentPrimal.abilityAttack2.mana_value = 0;
                         }
@@ -1441,16 +1441,16 @@ public class BuffsManager : MonoBehaviour
                 {
                     if (currentPrimal.abilityMove1.mana_value < 0 && manaGenerateDiff[currentPrimal.abilityMove1.mana_type] < 0)
                     {
-                        currentPrimal.abilityMove1.mana_value += manaGenerateDiff[currentPrimal.abilityMove1.mana_type];
-                        if (currentPrimal.abilityMove1.mana_value < 0)
+                        currentPrimal.abilityMove1.mana_value -= manaGenerateDiff[currentPrimal.abilityMove1.mana_type];
+                        if (currentPrimal.abilityMove1.mana_value > 0)
                         {
                             currentPrimal.abilityMove1.mana_value = 0;
                         }
                     }
                     else if (currentPrimal.abilityMove1.mana_value > 0 && manaGenerateDiff[currentPrimal.abilityMove1.mana_type] > 0)
                     {
-                        currentPrimal.abilityMove1.mana_value += manaGenerateDiff[currentPrimal.abilityMove1.mana_type];
-                        if (currentPrimal.abilityMove1.mana_value > 0)
+                        currentPrimal.abilityMove1.mana_value -= manaGenerateDiff[currentPrimal.abilityMove1.mana_type];
+                        if (currentPrimal.abilityMove1.mana_value < 0)
                         {
                             currentPrimal.abilityMove1.mana_value = 0;
                         }
@@ -1497,16 +1497,16 @@ public class BuffsManager : MonoBehaviour
                 {
                     if (currentPrimal.abilityMove2.mana_value < 0 && manaGenerateDiff[currentPrimal.abilityMove2.mana_type] < 0)
                     {
-                        currentPrimal.abilityMove2.mana_value += manaGenerateDiff[currentPrimal.abilityMove2.mana_type];
-                        if (currentPrimal.abilityMove2.mana_value < 0)
+                        currentPrimal.abilityMove2.mana_value -= manaGenerateDiff[currentPrimal.abilityMove2.mana_type];
+                        if (currentPrimal.abilityMove2.mana_value > 0)
                         {
                             currentPrimal.abilityMove2.mana_value = 0;
                         }
                     }
                     else if (currentPrimal.abilityMove2.mana_value > 0 && manaGenerateDiff[currentPrimal.abilityMove2.mana_type] > 0)
                     {
-                        currentPrimal.abilityMove2.mana_value += manaGenerateDiff[currentPrimal.abilityMove2.mana_type];
-                        if (currentPrimal.abilityMove2.mana_value > 0)
+                        currentPrimal.abilityMove2.mana_value -= manaGenerateDiff[currentPrimal.abilityMove2.mana_type];
+                        if (currentPrimal.abilityMove2.mana_value < 0)
                         {
                             currentPrimal.abilityMove2.mana_value = 0;
                         }
@@ -1539,16 +1539,16 @@ public class BuffsManager : MonoBehaviour
                 {
                     if (currentPrimal.abilityAttack1.mana_value < 0 && manaGenerateDiff[currentPrimal.abilityAttack1.mana_type] < 0)
                     {
-                        currentPrimal.abilityAttack1.mana_value += manaGenerateDiff[currentPrimal.abilityAttack1.mana_type];
-                        if (currentPrimal.abilityAttack1.mana_value < 0)
+                        currentPrimal.abilityAttack1.mana_value -= manaGenerateDiff[currentPrimal.abilityAttack1.mana_type];
+                        if (currentPrimal.abilityAttack1.mana_value > 0)
                         {
                             currentPrimal.abilityAttack1.mana_value = 0;
                         }
                     }
                     else if (currentPrimal.abilityAttack1.mana_value > 0 && manaGenerateDiff[currentPrimal.abilityAttack1.mana_type] > 0)
                     {
-                        currentPrimal.abilityAttack1.mana_value += manaGenerateDiff[currentPrimal.abilityAttack1.mana_type];
-                        if (currentPrimal.abilityAttack1.mana_value > 0)
+                        currentPrimal.abilityAttack1.mana_value -= manaGenerateDiff[currentPrimal.abilityAttack1.mana_type];
+                        if (currentPrimal.abilityAttack1.mana_value < 0)
                         {
                             currentPrimal.abilityAttack1.mana_value = 0;
                         }
@@ -1612,16 +1612,16 @@ public class BuffsManager : MonoBehaviour
                 {
                     if (currentPrimal.abilityAttack2.mana_value < 0 && manaGenerateDiff[currentPrimal.abilityAttack2.mana_type] < 0)
                     {
-                        currentPrimal.abilityAttack2.mana_value += manaGenerateDiff[currentPrimal.abilityAttack2.mana_type];
-                        if (currentPrimal.abilityAttack2.mana_value < 0)
+                        currentPrimal.abilityAttack2.mana_value -= manaGenerateDiff[currentPrimal.abilityAttack2.mana_type];
+                        if (currentPrimal.abilityAttack2.mana_value > 0)
                         {
                             currentPrimal.abilityAttack2.mana_value = 0;
                         }
                     }
                     else if (currentPrimal.abilityAttack2.mana_value > 0 && manaGenerateDiff[currentPrimal.abilityAttack2.mana_type] > 0)
                     {
-                        currentPrimal.abilityAttack2.mana_value += manaGenerateDiff[currentPrimal.abilityAttack2.mana_type];
-                        if (currentPrimal.abilityAttack2.mana_value > 0)
+                        currentPrimal.abilityAttack2.mana_value -= manaGenerateDiff[currentPrimal.abilityAttack2.mana_type];
+                        if (currentPrimal.abilityAttack2.mana_value < 0)
                         {
                             currentPrimal.abilityAttack2.mana_value = 0;
                         }

@@ -1855,16 +1855,16 @@ public class PrimalInfo : MonoBehaviour
                         manaAbsolute = p.ability1.mana_value;
                         if (manaAbsolute < 0 && buffsManager.manaGenerateDiff[p.ability1.mana_type] < 0)
                         {
-                            manaAbsolute += buffsManager.manaGenerateDiff[p.ability1.mana_type];
-                            if(manaAbsolute < 0)
+                            manaAbsolute -= buffsManager.manaGenerateDiff[p.ability1.mana_type];
+                            if(manaAbsolute > 0)
                             {
                                 manaAbsolute = 0;
                             }
                         }
                         else if(manaAbsolute > 0 && buffsManager.manaGenerateDiff[p.ability1.mana_type] > 0)
                         {
-                            manaAbsolute += buffsManager.manaGenerateDiff[p.ability1.mana_type];
-                            if(manaAbsolute > 0)
+                            manaAbsolute -= buffsManager.manaGenerateDiff[p.ability1.mana_type];
+                            if(manaAbsolute < 0)
                             {
                                 manaAbsolute = 0;
                             }
@@ -1942,16 +1942,16 @@ public class PrimalInfo : MonoBehaviour
                         manaAbsolute += manaDiff1Bosses;
                         if (manaAbsolute < 0 && buffsManager.manaGenerateDiff[p.ability2.mana_type] < 0)
                         {
-                            manaAbsolute += buffsManager.manaGenerateDiff[p.ability2.mana_type];
-                            if (manaAbsolute < 0)
+                            manaAbsolute -= buffsManager.manaGenerateDiff[p.ability2.mana_type];
+                            if (manaAbsolute > 0)
                             {
                                 manaAbsolute = 0;
                             }
                         }
                         else if (manaAbsolute > 0 && buffsManager.manaGenerateDiff[p.ability2.mana_type] > 0)
                         {
-                            manaAbsolute += buffsManager.manaGenerateDiff[p.ability2.mana_type];
-                            if (manaAbsolute > 0)
+                            manaAbsolute -= buffsManager.manaGenerateDiff[p.ability2.mana_type];
+                            if (manaAbsolute < 0)
                             {
                                 manaAbsolute = 0;
                             }
@@ -2014,16 +2014,16 @@ public class PrimalInfo : MonoBehaviour
                         manaAbsolute = p.ability3.mana_value;
                         if (manaAbsolute < 0 && buffsManager.manaGenerateDiff[p.ability3.mana_type] < 0)
                         {
-                            manaAbsolute += buffsManager.manaGenerateDiff[p.ability3.mana_type];
-                            if (manaAbsolute < 0)
+                            manaAbsolute -= buffsManager.manaGenerateDiff[p.ability3.mana_type];
+                            if (manaAbsolute > 0)
                             {
                                 manaAbsolute = 0;
                             }
                         }
                         else if (manaAbsolute > 0 && buffsManager.manaGenerateDiff[p.ability3.mana_type] > 0)
                         {
-                            manaAbsolute += buffsManager.manaGenerateDiff[p.ability3.mana_type];
-                            if (manaAbsolute > 0)
+                            manaAbsolute -= buffsManager.manaGenerateDiff[p.ability3.mana_type];
+                            if (manaAbsolute < 0)
                             {
                                 manaAbsolute = 0;
                             }
@@ -2087,16 +2087,16 @@ public class PrimalInfo : MonoBehaviour
                         manaAbsolute += manaDiff2Bosses;
                         if (manaAbsolute < 0 && buffsManager.manaGenerateDiff[p.ability4.mana_type] < 0)
                         {
-                            manaAbsolute += buffsManager.manaGenerateDiff[p.ability4.mana_type];
-                            if (manaAbsolute < 0)
+                            manaAbsolute -= buffsManager.manaGenerateDiff[p.ability4.mana_type];
+                            if (manaAbsolute > 0)
                             {
                                 manaAbsolute = 0;
                             }
                         }
                         else if (manaAbsolute > 0 && buffsManager.manaGenerateDiff[p.ability4.mana_type] > 0)
                         {
-                            manaAbsolute += buffsManager.manaGenerateDiff[p.ability4.mana_type];
-                            if (manaAbsolute > 0)
+                            manaAbsolute -= buffsManager.manaGenerateDiff[p.ability4.mana_type];
+                            if (manaAbsolute < 0)
                             {
                                 manaAbsolute = 0;
                             }

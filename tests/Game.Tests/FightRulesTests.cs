@@ -151,6 +151,22 @@ public class FightRulesTests
     }
 
     [Fact]
+    public void AGenerationModifierTakesFromTheCostsOfItsColourButNeverPastZero()
+    {
+        LevelManager lm = StartStoryFight(null, () => GM.primalsToFetch.Add(new primalToSpawn(0, "Moth", 20, true, false)),
+            new primalToSpawn(1, "IceGolem", 60, true, false));
+        // Set on the modifiers as the inspector would, before the second unit's placement applies them.
+        lm.GetComponent<BuffsManager>().manaGenerateDiff[3] = 1;
+        MapRenderer map = lm.GetComponent<MapRenderer>();
+        ClickHex(map.spawnHexes0.First(h => lm.primalsOnBoardList.All(p => p.primalObj.GetComponent<MovePrimal>().myHex != h)));
+        Session.Run(2f);
+
+        MovePrimal moth = Unit(lm, 0);
+        Assert.Equal((-1, 1, 0), (moth.abilityMove1.mana_value, moth.abilityMove2.mana_value, moth.abilityAttack2.mana_value));
+        Assert.Empty(Session.errors);
+    }
+
+    [Fact]
     public void TheStoryClockStandsStillOnTheEnemysTurnAndGivesTimeBackOnTheNext()
     {
         LevelManager lm = StartStoryFight(null, () => GM.key_Data.overload[12] = 1, new primalToSpawn(1, "IceGolem", 60, true, false));
